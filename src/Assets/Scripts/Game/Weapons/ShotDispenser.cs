@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ShotDispenser : MonoBehaviour
+{
+    public void OnShotDone()
+    {
+        IxnenexPoolManager.Return(gameObject);
+    }
+
+}

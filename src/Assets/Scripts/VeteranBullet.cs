@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class VeteranBullet : MonoBehaviour
+{
+    Session session;
+    DamagingBullet dBullet;
+    public void Start()
+    {
+        session = Session.getInstance();
+        dBullet = GetComponent<DamagingBullet>();
+        dBullet.hitTargetCallback = OnHit;
+    }
+
+    public void OnHit(int playerNum, Damageable damageable)
+    {
+        if (playerNum != -1)
+        {
+            session.bulletProgresses[playerNum].AddVeteranHit();
+        }
+    }
+}

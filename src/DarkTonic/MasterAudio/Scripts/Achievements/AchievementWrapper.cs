@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class AchievementWrapper
+{
+	void Start ()
+    {
+      
+    }
+	
+	void Update ()
+    {
+		
+	}
+
+    public static void Complete(AType aType)
+    {
+       
+    }
+
+    public enum AType
+    {
+        BOSS_1_DEAD,
+        BOSS_2_DEAD,
+        BOSS_3_DEAD,
+        BOSS_4_DEAD,
+        BOSS_5_DEAD,
+        BOSS_6_DEAD,
+        BOSS_7_DEAD,
+        BOSS_8_DEAD,
+        DEATH_ENDING,
+        HAPPY_ENDING,
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BonusPickup : MonoBehaviour
+{
+    [HideInInspector]
+    public PickupDescriptor activePickup;
+}
