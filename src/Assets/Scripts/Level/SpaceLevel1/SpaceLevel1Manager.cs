@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using HG.Extensions;
 using UnityEngine;
 
 public class SpaceLevel1Manager : GenericLevelManager

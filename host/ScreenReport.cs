@@ -1,0 +1,37 @@
+// 'screen': what a player would see. The scene's name, each active text, the selected and the
+// non-interactable menu items, toggles and sliders with their values.
+using System.Globalization;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class ScreenReport
+    {
+        public static void Print(TextWriter output)
+        {
+            output.WriteLine($"scene: {SceneManager.GetActiveScene().name}");
+            foreach (GameObject go in PlayerLoop.Objects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.GetComponents<Component>())
+                {
+                    if (c is Behaviour b && !b.enabled) continue;
+                    switch (c)
+                    {
+                        case Text t when t.text.Length > 0: output.WriteLine($"text: {t.text}"); break;
+                        case TMP_Text t when t.text.Length > 0: output.WriteLine($"text: {t.text}"); break;
+                        case Toggle t: output.WriteLine($"toggle {go.name}: {(t.isOn ? "on" : "off")}{State(t)}"); break;
+                        case Slider s: output.WriteLine($"slider {go.name}: {s.value.ToString(CultureInfo.InvariantCulture)}{State(s)}"); break;
+                        case Selectable s when Selectable.current == s || !s.interactable: output.WriteLine($"item {go.name}{State(s)}"); break;
+                    }
+                }
+            }
+        }
+
+        static string State(Selectable s) => (Selectable.current == s ? " (selected)" : "") + (s.interactable ? "" : " (disabled)");
+    }
+}

@@ -1,0 +1,119 @@
+// Stand-in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and the event system's
+// selection (UnityEngine.EventSystems): state holders whose events call the listeners the scene builder adds.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public class UnityEvent
+    {
+        List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => calls.Add(call);
+        public void Invoke()
+        {
+            foreach (UnityAction call in calls.ToArray()) call();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData { }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+    using UnityEngine.EventSystems;
+
+    public class Graphic : MonoBehaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1f;
+    }
+
+    public class Selectable : MonoBehaviour
+    {
+        /// <summary>The event system's selected item.</summary>
+        public static Selectable current { get; private set; }
+        public bool interactable = true;
+
+        public virtual void Select()
+        {
+            if (current == this) return;
+            Selectable previous = current;
+            current = this;
+            if (previous) previous.OnDeselect(new BaseEventData());
+        }
+        public virtual void OnDeselect(BaseEventData eventData) { }
+    }
+
+    public class Button : Selectable
+    {
+        public UnityEvent onClick = new UnityEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        bool state;
+        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+        public bool isOn
+        {
+            get => state;
+            set
+            {
+                if (state == value) return;
+                state = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        float currentValue;
+        public float minValue = 0f, maxValue = 1f;
+        public bool wholeNumbers;
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+        public float value
+        {
+            get => currentValue;
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers) v = Mathf.Round(v);
+                if (v == currentValue) return;
+                currentValue = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityToolbag's [SortingLayer]: an inspector attribute, nothing at run time.
+using System;
+
+namespace UnityToolbag
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SortingLayerAttribute : Attribute { }
+}
