@@ -232,7 +232,7 @@ public class Session
         players = new PlayerDescriptor[Session.MAX_PLAYER_AMOUNT];
         //Multiple options for type
         allyUnlockStatus = new AllyDescriptor.AllyUnlockStatus[8];
-        allyUnlockStatus[(int)AllyDescriptor.AType.HUMAN] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+        allyUnlockStatus[(int)AllyDescriptor.AType.PLAYER] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
         for (int i = 1; i < allyUnlockStatus.Length; i++) { allyUnlockStatus[i] = AllyDescriptor.AllyUnlockStatus.LOCKED; }
         partsToUnlockShip = new short[7];
         for (int i = 0; i < 7; i++) { partsToUnlockShip[i] = MAX_PARTS_TO_UNLOCK_SHIP[i]; }
@@ -291,7 +291,7 @@ public class Session
             //Bonuses are now on the Ally Type not the Ship type
             if (allyType == AllyDescriptor.AType.GENTLEMAN_SNAKE)
             {
-                if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_PRIEST_DAMAGE))
+                if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_SNAKE_DAMAGE))
                 {
                     damageMods += 0.25f;
                 }
@@ -303,7 +303,7 @@ public class Session
                     damageMods += 0.5f;
                 }
             }
-            else if (allyType == AllyDescriptor.AType.HUMAN)
+            else if (allyType == AllyDescriptor.AType.PLAYER)
             {
                 if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_BULLET_DAMAGE_I))
                 {
@@ -630,7 +630,7 @@ public class Session
 
     public void AddToUnlockScore(ulong score)
     {
-        if (currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.MOON_ONE)
+        if (currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.UNLOCKABLE_AMOUNT)
         {
             accumulatedUnlockExp += score;
             Debug.Log("Accumulating exp: " + accumulatedUnlockExp);

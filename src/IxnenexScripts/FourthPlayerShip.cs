@@ -34,12 +34,12 @@ public class FourthPlayerShip : MonoBehaviour
             IxnenexPoolManager.Create(EffectDirector.activeDirector.postJumpEffect, transform.position, Quaternion.identity);
             sc.transform.position += new Vector3(100f, 0);
             GameObject newBullet = IxnenexPoolManager.Create(damagingExplosionPrefab, transform.position, UIUtil.RandomAngle());
-            newBullet.GetComponent<DamagingBullet>().damage = 3f * Session.getInstance().getDamageModifiers(sc.playerNum);
+            newBullet.GetComponent<DamagingBullet>().damage = 3f * Session.getInstance().getDamageModifiers(sc.playerNum, AllyDescriptor.AType.PLAYER);
             
             for (int i = 0; i < lm.allies[sc.playerNum].Count; i++)
             {
                 lm.allies[sc.playerNum][i].GetComponent<Damageable>().AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE,
-                    new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, string.Empty, FLAMESHIELD_DURATION));
+                    new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, string.Empty, FLAMESHIELD_DURATION, null));
             }
 
             StartCoroutine(ShowFlameShield());

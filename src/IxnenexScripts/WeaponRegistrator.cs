@@ -98,7 +98,7 @@ public class WeaponRegistrator : MonoBehaviour
         }
         for (int i = 0; i < ownerDamageable.activeEffects.Count; i++)
         {
-            if (ownerDamageable.activeEffects[i].buffType == BuffDebuff.TYPE.BUFF_SPEED)
+            if (ownerDamageable.activeEffects[i].buffType == BuffDebuff.TYPE.SHOOTING_SPEED_CHANGE)
             {
                 m *= (float)(ownerDamageable.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY]);
             }

@@ -147,7 +147,7 @@ public class BonusHandler : MonoBehaviour
             bonusOwner.ClearWeapons();
             GameObject newgO = Instantiate(weaponPrefab, bonusOwner.gameObject.transform);
             newgO.GetComponent<WeaponRegistrator>().Init(bonusOwner, bonusOwner.GetComponent<Damageable>(), AllyDescriptor.AType.PLAYER);
-            if ((!skipSpecialEquip) && (Session.getInstance().allyUnlockStatus[(byte)AllyDescriptor.AType.UNKILLABLE_GIRL] >= AllyDescriptor.UNLOCK_STATUS.UNLOCKED_AND_IMPROVED)){
+            if ((!skipSpecialEquip) && (Session.getInstance().allyUnlockStatus[(byte)AllyDescriptor.AType.UNKILLABLE_GIRL] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE)){
                 MasterLevelManager.activeManager.HealAll(1);
             }else {
                 skipSpecialEquip = false;

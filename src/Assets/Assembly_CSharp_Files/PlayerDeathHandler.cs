@@ -24,7 +24,7 @@ public class PlayerDeathHandler : MonoBehaviour {
 
     void Start() {
         levelEventManager = GameObject.Find("EventSystem").GetComponent<LevelEvents>();
-        if (Session.getInstance().difficultyMode == DIFFICULTY_MODE.EASY) {
+        if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.EASY) {
             damageable.AdjustHp(damageable.maxhp / 2);
         }
         if (Session.getInstance().players[damageable.playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_HP)) {

@@ -74,7 +74,7 @@ public class DamagingBullet : MonoBehaviour
     {
         if (currentBullet != null && currentBullet.p_playerNum > -1 && currentBullet.p_playerNum < 2)
         {
-            return this.damage * Session.getInstance().getDamageModifiers(currentBullet.p_playerNum, currentBullet.p_allyType);
+            return this.damage * Session.getInstance().getDamageModifiers(currentBullet.p_playerNum, (AllyDescriptor.AType)currentBullet.p_allyType);
         }
         return this.damage;
     }

@@ -124,7 +124,7 @@ public class HunterBoss : MonoBehaviour
     {
         possibleLaserRays[0].TurnOn();
         yield return new WaitForSeconds(4f); // SYNC WITH LASER INTERVAL AND FIRE DURATION
-        possibleLaserRays[0].TurnOff();
+        possibleLaserRays[0].TurnOff(false);
         stage = Stage.Choosing;
         yield break;
     }
@@ -259,7 +259,7 @@ public class HunterBoss : MonoBehaviour
         }
         for (int i = 1; i < 3; i++)
         {
-            aimingLaserRays[i].TurnOff();
+            aimingLaserRays[i].TurnOff(false);
             possibleLaserRays[i].TurnOn();
         } // TURN OFF ARIMG AND TURN ON FIRING
 
@@ -291,7 +291,7 @@ public class HunterBoss : MonoBehaviour
         }
         for (int i = 1; i < 3; i++)
         {
-            possibleLaserRays[i].TurnOff();
+            possibleLaserRays[i].TurnOff(false);
         }
         yield return new WaitForSeconds(2f);
         stage = Stage.Choosing;

@@ -24,12 +24,12 @@ public class HunterEnemy : MonoBehaviour
         aimingRay.TurnOn();
         Debug.Log("Turned on aiming ray..");
         yield return new WaitForSeconds(2f);
-        aimingRay.TurnOff();
+        aimingRay.TurnOff(false);
         firingRay.gameObject.SetActive(true);
         firingRay.TurnOn();
         Debug.Log("Firing!..");
         yield return new WaitForSeconds(4f);
-        firingRay.TurnOff();
+        firingRay.TurnOff(false);
         activeCoroutine = null;
         yield break;
     }

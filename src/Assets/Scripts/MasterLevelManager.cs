@@ -314,7 +314,7 @@ public class MasterLevelManager : MonoBehaviour
         
         for (int i=0;i<session.currentPlayerAmount;i++)
             if (session.players[i].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.SCORE_JUNKIE)) score  = (ulong)((float)score * 1.2f);
-        if (session.allyUnlockStatus[2]>=2) score = (ulong)((float)score * 1.2f); 
+        if (session.allyUnlockStatus[2]>=AllyDescriptor.AllyUnlockStatus.KNOW_MORE) score = (ulong)((float)score * 1.2f); 
         ulong actualScore = score * session.comboMeter;
         session.currentScore += actualScore;
         scoreText.AddValue((int)actualScore);
@@ -999,7 +999,7 @@ public class MasterLevelManager : MonoBehaviour
         if (session.players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.ALLY_FIRE_RATE_ON_SPECIAL))
         {
             for (int i = 1; i < allies[playerNum].Count; i++)
-                allies[playerNum][i].activeEffects.Add(new BuffDebuff(BuffDebuff.TYPE.BUFF, "", 4.0f, new Dictionary<BuffDebuff.VALUE_TYPE, object>() { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, 0.5f } }));
+                allies[playerNum][i].activeEffects.Add(new BuffDebuff(BuffDebuff.TYPE.SHOOTING_SPEED_CHANGE, "", 4.0f, new Dictionary<BuffDebuff.VALUE_TYPE, object>() { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, 0.5f } }));
         }
     }
 

@@ -96,7 +96,7 @@ public class CannonShip : MonoBehaviour {
         else
         {
             fship.enabled = true;
-            fship.RegisterTarget(followedObject);
+            fship.RegisterTarget(followedObject, followedObject);
         }
 
         startPos = new Vector3(startx, starty, 0);

@@ -130,7 +130,7 @@ public class Damageable : MonoBehaviour {
 						if(MasterLevelManager.activeManager.playerShips.Length > shooterNum && 
 							MasterLevelManager.activeManager.playerShips[shooterNum] != null){
 							Damageable pl = MasterLevelManager.activeManager.playerShips[shooterNum].GetComponent<Damageable>();
-							pl.AddReplaceBuff((BuffDebuff.TYPE)(BuffDebuff.BUFF_TYPE_OFFSET + (int)BuffDebuff.TYPE.SPEED), new BuffDebuff((BuffDebuff.TYPE)(BuffDebuff.BUFF_TYPE_OFFSET + (int)BuffDebuff.TYPE.SPEED), string.Empty, 3, new Dictionary<BuffDebuff.VALUE_TYPE, object>() { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, 0.2f } }));
+							pl.AddReplaceBuff(BuffDebuff.TYPE.MOVESPEED_CHANGE_ASSASSIN, new BuffDebuff(BuffDebuff.TYPE.MOVESPEED_CHANGE_ASSASSIN, string.Empty, 3, new Dictionary<BuffDebuff.VALUE_TYPE, object>() { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, 0.2f } }));
 						}
 					}
 				}
@@ -181,7 +181,7 @@ public class Damageable : MonoBehaviour {
 			sr.material = damagedMaterial;
 			lastDamageTime = DAMAGE_WHILE_FLASH_TIME;
 			if (isPlayer && triggerInvulnerability)
-			if ((byte)Session.getInstance ().difficultyMode == (byte)Session.DIFFICULTY.EASY) { lastDamageTime += 0.3f; }
+			if ((byte)Session.getInstance ().difficultyMode == (byte)Session.DIFFICULTY_MODE.EASY) { lastDamageTime += 0.3f; }
 			flashColor = Color.white;
 		}
 

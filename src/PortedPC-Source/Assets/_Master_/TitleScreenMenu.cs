@@ -101,7 +101,7 @@ public class TitleScreenMenu : MonoBehaviour
         ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, SINGLE_PLAYER_KEYBOARD_LAYOUT_ID);
         ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "Default");
 
-        session.PrepareForGame(1);
+        session.PrepareForGame(1, 0, false, false);
         advanceToDifficulty();
     }
 
@@ -115,7 +115,7 @@ public class TitleScreenMenu : MonoBehaviour
         ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "CoopP1");
         ReInput.players.GetPlayer(1).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "CoopP2");
 
-        session.PrepareForGame(2);
+        session.PrepareForGame(2, 0, false, false);
         advanceToDifficulty();
     }
 

@@ -74,8 +74,8 @@ public class BurstGun : WeaponRegistrator
                 EffectDirector.activeDirector.camera.Shake(screenShake, 0.2f, false);
             }
             //slow the ship down
-            ownerDamageable.AddReplaceBuff(BuffDebuff.TYPE.SLOW,
-            new BuffDebuff(BuffDebuff.TYPE.SLOW, string.Empty, modifierDuration, new Dictionary<BuffDebuff.VALUE_TYPE, object>{
+            ownerDamageable.AddReplaceBuff(BuffDebuff.TYPE.MOVESPEED_CHANGE,
+            new BuffDebuff(BuffDebuff.TYPE.MOVESPEED_CHANGE, string.Empty, modifierDuration, new Dictionary<BuffDebuff.VALUE_TYPE, object>{
                 { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, moveSpeedPercentageChange }
             }));
         }

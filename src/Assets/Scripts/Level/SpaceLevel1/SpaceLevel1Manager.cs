@@ -327,13 +327,13 @@ public class SpaceLevel1Manager : GenericLevelManager
             float pos = Random.Range(42.5f, 297.5f);
             var dist = Random.Range(40, 180);
             var obj = IxnenexPoolManager.Create(barricadePrefab, new Vector3(606f + BASE_BARRICADE_DISTANCE * i, pos), Quaternion.identity);
-            obj.GetComponent<StraightEnemyMovement>().Init(-1, 0, BASE_BARRICADE_SPEED_V);
+            obj.GetComponent<StraightEnemyMovement>().Init(-1, 0, BASE_BARRICADE_SPEED_V, 0);
             MasterLevelManager.InitSpawnedEnemy(obj);
             obj = IxnenexPoolManager.Create(barricadePrefab, new Vector3(606f + BASE_BARRICADE_DISTANCE * i, pos - dist - 128), Quaternion.identity);
-            obj.GetComponent<StraightEnemyMovement>().Init(-1, 0, BASE_BARRICADE_SPEED_V);
+            obj.GetComponent<StraightEnemyMovement>().Init(-1, 0, BASE_BARRICADE_SPEED_V, 0);
             MasterLevelManager.InitSpawnedEnemy(obj);
             obj = IxnenexPoolManager.Create(barricadePrefab, new Vector3(606f + BASE_BARRICADE_DISTANCE * i, pos - dist * 2 - 256), Quaternion.identity);
-            obj.GetComponent<StraightEnemyMovement>().Init(-1, 0, BASE_BARRICADE_SPEED_V);
+            obj.GetComponent<StraightEnemyMovement>().Init(-1, 0, BASE_BARRICADE_SPEED_V, 0);
             obj.GetComponent<Damageable>().Init();
             MasterLevelManager.InitSpawnedEnemy(obj);
         }

@@ -45,7 +45,7 @@ public class GroundLevel1Manager : GenericLevelManager
                 wavesLeft--;
 
                 // spawn owl if should
-                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_INITIALIZED && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                 }
