@@ -13,7 +13,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
-        public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
@@ -76,8 +75,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) => localRotationValue = localRotationValue * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public Transform Find(string n)
         {
             foreach (Transform c in children) if (c.name == n) return c;
