@@ -9,6 +9,9 @@ namespace Game.Tests
         Camera camera;
         ParallaxBackground background;
         LargeLevelParallaxHolder holder;
+        Transform first;
+
+        int Clouds() => holder.GetComponentsInChildren<SpriteRenderer>().Length;
 
         // A level's background as the scene holds it: off until the level turns it on, a cloud layer under it.
         void StartLevel()
@@ -29,7 +32,8 @@ namespace Game.Tests
             SceneManager.LoadScene("Level");
             PlayerLoop.RunFrame();
             // what a ground level's manager does in Awake and GenericLevelManager in Start
-            holder.SpawnCloud(true).transform.position = Vector3.zero;
+            first = holder.SpawnCloud(true).transform;
+            first.position = Vector3.zero;
             background.gameObject.SetActive(true);
         }
 
@@ -37,7 +41,6 @@ namespace Game.Tests
         public void LevelBackgroundMovesItsCloudsFrameByFrameAndBringsNewOnesInFromTheRight()
         {
             StartLevel();
-            Transform first = holder.transform.GetChild(0);
 
             PlayerLoop.RunFrame();
             Assert.Equal(holder.cloudSpeed / 60f, first.position.x, 3);
@@ -46,8 +49,8 @@ namespace Game.Tests
 
             for (int i = 0; i < 600 && first != null; i++) PlayerLoop.RunFrame();
             Assert.True(first == null); // drifted out of view on the left and removed
-            for (int i = 0; i < 600 && holder.transform.childCount == 0; i++) PlayerLoop.RunFrame();
-            Assert.True(holder.transform.GetChild(0).position.x > camera.OrthographicBounds(5).max.x);
+            for (int i = 0; i < 600 && Clouds() == 0; i++) PlayerLoop.RunFrame();
+            Assert.True(holder.GetComponentInChildren<SpriteRenderer>().transform.position.x > camera.OrthographicBounds(5).max.x);
         }
 
         [Fact]
@@ -58,7 +61,7 @@ namespace Game.Tests
 
             for (int i = 0; i < 3 * holder.cloudInterval * 60; i++) PlayerLoop.RunFrame();
 
-            Assert.Equal(0, holder.transform.childCount);
+            Assert.Equal(0, Clouds());
         }
     }
 }

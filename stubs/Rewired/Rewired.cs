@@ -45,8 +45,6 @@ namespace Rewired
         /// <summary>The host's hand on the device: a button held or let go, an axis set.</summary>
         public void SetButton(string actionName, bool pressed) => held[actionName] = pressed;
         public void SetAxis(string actionName, float value) => axes[actionName] = value;
-        /// <summary>The host has no gamepad motors: rumble does nothing.</summary>
-        public void SetVibration(int motorIndex, float motorLevel, float duration) { }
 
         internal void EndFrame()
         {

@@ -13,20 +13,10 @@ public class BattleCamera : MonoBehaviour
         originalPosition = transform.position;
     }
 
-    // Shakes about the original position, fading out over duration; heavy hits also rumble the players' gamepads.
-    public void Shake(float intensity, float duration, bool vibrate = false)
+    // Shakes about the original position, fading out over duration.
+    public void Shake(float intensity, float duration, bool heavy = false)
     {
         Session session = Session.getInstance();
-        if (vibrate)
-        {
-            for (int i = 0; i < session.currentPlayerAmount; i++)
-            {
-                if (session.settings.vibrationAmount[i] > 0)
-                {
-                    Rewired.ReInput.players.GetPlayer(i).SetVibration(0, session.settings.vibrationAmount[i], duration);
-                }
-            }
-        }
         if (!session.settings.screenshakeEnabled)
         {
             return;
