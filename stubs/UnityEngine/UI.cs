@@ -46,6 +46,7 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
+        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class Text : Graphic
