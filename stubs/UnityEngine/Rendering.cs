@@ -48,7 +48,7 @@ namespace UnityEngine
                 return new Bounds(transform.position, new Vector3(Math.Abs(s.x * scale.x), Math.Abs(s.y * scale.y), 0f));
             }
         }
-        public bool isVisible { get; internal set; }
+        [field: System.NonSerialized] public bool isVisible { get; internal set; }
     }
 
     public class SpriteRenderer : Renderer
