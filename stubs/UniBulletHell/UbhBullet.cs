@@ -1,5 +1,6 @@
 // Stand-in for Uni Bullet Hell: a fired bullet. Flies along its angle (0 = up, counter-clockwise), speeding up,
-// waving sideways for the sine-wave shots, and goes back to the pool once it has left the camera's view.
+// waving sideways for the sine-wave shots, and goes back to the pool once its renderer has left the camera's
+// view (or, never seen, after a while).
 // p_playerNum and p_allyType (added by the project) name the side that fired it.
 using UBlockhead;
 using UnityEngine;
@@ -20,6 +21,7 @@ public class UbhBullet : MonoBehaviour
     private bool m_seen;
     private Vector3 m_direction;
     private Vector3 m_linePosition;
+    private Renderer m_renderer;
 
     public bool isActive
     {
@@ -37,6 +39,7 @@ public class UbhBullet : MonoBehaviour
         m_waveRangeSize = waveRangeSize;
         m_time = 0f;
         m_seen = false;
+        m_renderer = GetComponentInChildren<Renderer>();
         m_isActive = true;
     }
 
@@ -57,23 +60,11 @@ public class UbhBullet : MonoBehaviour
         Vector3 side = new Vector3(-m_direction.y, m_direction.x);
         transform.position = m_linePosition + side * (Mathf.Sin(m_time * m_waveSpeed) * m_waveRangeSize);
 
-        bool inView = InView();
+        bool inView = m_renderer != null && m_renderer.isVisible;
         m_seen |= inView;
         if (!inView && (m_seen || m_time > UNSEEN_LIFETIME))
         {
             UbhObjectPool.instance.ReleaseBullet(this);
         }
-    }
-
-    private bool InView()
-    {
-        Camera camera = Camera.main;
-        if (camera == null)
-        {
-            return true;
-        }
-        Renderer r = GetComponentInChildren<Renderer>();
-        Bounds bounds = r != null ? r.bounds : new Bounds(transform.position, Vector3.zero);
-        return GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(camera), bounds);
     }
 }
