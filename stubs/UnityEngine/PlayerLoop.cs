@@ -52,7 +52,11 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets all state (a fresh player, as between test runs).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects) go.destroyed = true;
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); coroutines.Clear(); invocations.Clear(); doomed.Clear();
             building = suspended = 0;
             fixedAccumulator = 0f;
