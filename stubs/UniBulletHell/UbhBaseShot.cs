@@ -1,8 +1,6 @@
 // Stand-in for Uni Bullet Hell: what every shot has, its bullet prefab, count and speed, and the firing of one
 // bullet through the pool. A shot on a weapon that carries a WeaponRegistrator fires for that weapon's player
 // and owner; other shots are the enemies' (player -1).
-using System;
-using System.Reflection;
 using UBlockhead;
 using UnityEngine;
 
@@ -33,25 +31,14 @@ public abstract class UbhBaseShot : MonoBehaviour
         return bullet;
     }
 
-    /// <summary>The weapon's playerNum and ownerType, from the nearest WeaponRegistrator up the hierarchy. Read by
-    /// name: the asset builds before the game's weapons, which need classes that land later.</summary>
+    /// <summary>The weapon's playerNum and ownerType, from the nearest WeaponRegistrator up the hierarchy.</summary>
     private void SetOwner(UbhBullet bullet)
     {
-        for (Transform t = transform; t != null; t = t.parent)
+        WeaponRegistrator weapon = GetComponentInParent<WeaponRegistrator>();
+        if (weapon != null)
         {
-            foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
-            {
-                for (Type type = mb.GetType(); type != null; type = type.BaseType)
-                {
-                    if (type.Name != "WeaponRegistrator")
-                    {
-                        continue;
-                    }
-                    bullet.p_playerNum = (int)type.GetField("playerNum").GetValue(mb);
-                    bullet.p_allyType = (BulletAllyType)Convert.ToInt32(type.GetField("ownerType").GetValue(mb));
-                    return;
-                }
-            }
+            bullet.p_playerNum = weapon.playerNum;
+            bullet.p_allyType = (BulletAllyType)weapon.ownerType;
         }
     }
 

@@ -118,6 +118,15 @@ namespace UnityEngine
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t is not null; t = t.parentTransform)
+            {
+                T found = t.owner.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
     }
 
     public class Behaviour : Component
