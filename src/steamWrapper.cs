@@ -38,6 +38,8 @@ public class SteamWrapper
     {
         if (UNLOCKABLE_STEAM_ACHIEVEMENTS.ContainsKey(unlockedAchievement))
         {
+            Steamworks.SteamUserStats.SetAchievement(UNLOCKABLE_STEAM_ACHIEVEMENTS[unlockedAchievement]);
+            Steamworks.SteamUserStats.StoreStats();
         }
 
     }

@@ -12,9 +12,11 @@ public class AchievementWrapper
 		
 	}
 
+    static SteamWrapper steam = new SteamWrapper();
+
     public static void Complete(AType aType)
     {
-       
+        steam.UnlockAchievement(aType);
     }
 
     public enum AType
