@@ -371,7 +371,7 @@ public class SettingsPanel: MonoBehaviour {
 		default:
 			return;
 		}
-		SceneManager.LoadScene ("TitleScene");
+		SceneManager.LoadScene ("TitleScreen");
 	}
 
 	public void toggleP1Acceleration(bool isOn){
