@@ -80,7 +80,7 @@ public class PlayerDescriptor
     {
         Debug.Log("Selecting ship " + sType);
         selectedShip = sType;
-        if (sType != ShipDescriptor.SHIP_TYPE.BASIC)
+        if (sType > ShipDescriptor.SHIP_TYPE.BASIC)
         {
             selectedWeapon = ShipDescriptor.GAME_SHIPS[sType].defaultWeapon;
         }
