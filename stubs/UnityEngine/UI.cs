@@ -1,5 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and the event system's
 // selection (UnityEngine.EventSystems): state holders whose events call the listeners the scene builder adds.
+// Selecting an item deselects the previous one and runs the Select/Deselect entries of an EventTrigger on
+// their objects, as the event system's select handlers did.
 using System;
 using System.Collections.Generic;
 
@@ -36,6 +38,27 @@ namespace UnityEngine.EventSystems
     public class BaseEventData { }
     public class PointerEventData : BaseEventData { }
     public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+
+    public enum EventTriggerType { Select, Deselect }
+
+    /// <summary>The listeners an object runs when it is selected or deselected.</summary>
+    public class EventTrigger : MonoBehaviour
+    {
+        public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+
+        internal static void Execute(Component target, EventTriggerType id, BaseEventData data)
+        {
+            foreach (EventTrigger trigger in target.GetComponents<EventTrigger>())
+                foreach (Entry entry in trigger.triggers.ToArray())
+                    if (entry.eventID == id) entry.callback.Invoke(data);
+        }
+    }
 }
 
 namespace UnityEngine.UI
@@ -72,7 +95,13 @@ namespace UnityEngine.UI
             if (current == this) return;
             Selectable previous = current;
             current = this;
-            if (previous) previous.OnDeselect(new BaseEventData());
+            var data = new BaseEventData();
+            if (previous)
+            {
+                previous.OnDeselect(data);
+                EventTrigger.Execute(previous, EventTriggerType.Deselect, data);
+            }
+            EventTrigger.Execute(this, EventTriggerType.Select, data);
         }
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
