@@ -12,6 +12,7 @@ namespace Host
         public static void Start()
         {
             PlayerLoop.Reset();
+            SceneManager.RegisterBuilder("TitleScreen", TitleScreen.Build);
             SceneManager.LoadScene(FirstScene);
             PlayerLoop.RunFrame();
         }
