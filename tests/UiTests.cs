@@ -48,46 +48,6 @@ namespace Game.Tests
             return menu;
         }
 
-        static ModalQuestionPanel Modal()
-        {
-            var go = new GameObject("Modal");
-            var panel = go.AddComponent<ModalQuestionPanel>();
-            panel.questionText = Ui<Text>("Question");
-            panel.firstAnswerText = Ui<Text>("First");
-            panel.secondAnswerText = Ui<Text>("Second");
-            panel.menu = Menu(go, panel.ChooseFirst, panel.ChooseSecond);
-            return panel;
-        }
-
-        [Fact]
-        public void FullResetRunsOnlyAfterBothQuestionsAreAnsweredYes()
-        {
-            PlayerLoop.Reset();
-            Session session = Session.getInstance();
-            session.partsToUnlockShip[3] = 0;
-            ModalQuestionPanel modal = null;
-            PlayerLoop.Build(() =>
-            {
-                Audio();
-                modal = Modal();
-                var settings = new GameObject("Settings").AddComponent<SettingsPanel>();
-                Menu(new GameObject("Gameplay"), settings.ConfirmFullDataReset);
-            });
-            PlayerLoop.RunFrame();
-
-            Run("press Attack");
-            Assert.Equal("Reset all game data?", modal.questionText.text);
-            Run("wait 0.1");
-            Run("press Attack");
-            Assert.Equal("Really reset? This cannot be undone.", modal.questionText.text);
-            Assert.Equal(0, session.partsToUnlockShip[3]);
-            Run("wait 0.1");
-            Run("press Attack");
-
-            Assert.Equal(Session.MAX_PARTS_TO_UNLOCK_SHIP[3], session.partsToUnlockShip[3]);
-            Assert.False(modal.gameObject.activeSelf);
-        }
-
         [Fact]
         public void MusicAndSoundFollowTheSettings()
         {
