@@ -1,5 +1,5 @@
 // 'screen': what a player would see. The scene's name, each active text, the selected and the
-// non-interactable menu items, toggles and sliders with their values.
+// non-interactable menu items, toggles and sliders with their values. What is scaled to nothing is not seen.
 using System.Globalization;
 using System.IO;
 using TMPro;
@@ -16,7 +16,7 @@ namespace Host
             output.WriteLine($"scene: {SceneManager.GetActiveScene().name}");
             foreach (GameObject go in PlayerLoop.Objects())
             {
-                if (!go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy || ScaledAway(go.transform)) continue;
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c is Behaviour b && !b.enabled) continue;
@@ -31,6 +31,8 @@ namespace Host
                 }
             }
         }
+
+        static bool ScaledAway(Transform t) => t != null && (t.localScale == Vector3.zero || ScaledAway(t.parent));
 
         static string State(Selectable s) => (Selectable.current == s ? " (selected)" : "") + (s.interactable ? "" : " (disabled)");
     }

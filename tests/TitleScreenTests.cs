@@ -226,7 +226,7 @@ namespace Game.Tests
         public void SettingsChangedInThePanelAreSavedOnClose()
         {
             Start();
-            Play("down*3; attack");
+            Assert.DoesNotContain("item Continue", Play("down*3; attack"));
             Assert.Contains("text: Sound settings", Play("attack; attack; down; right; down; attack; down; left"));
             string screen = Play("back; down; attack; left; down; attack; down; attack");
             Assert.Contains("text: 1600x900", screen);
