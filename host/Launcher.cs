@@ -12,6 +12,7 @@ namespace Host
         public static void Start()
         {
             PlayerLoop.Reset();
+            SceneManager.RegisterBuilder(BattleScene.Name, BattleScene.Build);
             SceneManager.LoadScene(FirstScene);
             PlayerLoop.RunFrame();
         }
