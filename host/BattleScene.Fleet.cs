@@ -155,7 +155,7 @@ namespace Host
             int n = (int)type;
             var ship = Template("Ship" + n, Player);
             ship.tag = "Player";
-            Body(ship, 32f, 24f, 10f).countsAsUnit = false;
+            Body(ship, 32f, 24f, 20f).countsAsUnit = false;
             var controls = ship.AddComponent<ShipControls>();
             ship.AddComponent<PlayerDeathHandler>();
             var visuals = ship.AddComponent<ShipVisuals>();

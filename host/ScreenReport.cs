@@ -1,6 +1,6 @@
 // 'screen': what a player would see. The scene's name, each active text, the selected and the
 // non-interactable menu items, toggles and sliders with their values, and in battle each unit that can be hit with
-// its position and hit points.
+// its position and hit points, and each pickup with its position.
 using System.Globalization;
 using System.IO;
 using TMPro;
@@ -28,11 +28,14 @@ namespace Host
                         case Toggle t: output.WriteLine($"toggle {go.name}: {(t.isOn ? "on" : "off")}{State(t)}"); break;
                         case Slider s: output.WriteLine($"slider {go.name}: {s.value.ToString(CultureInfo.InvariantCulture)}{State(s)}"); break;
                         case Selectable s when Selectable.current == s || !s.interactable: output.WriteLine($"item {go.name}{State(s)}"); break;
-                        case Damageable d: output.WriteLine($"unit {go.name} at ({Number(go.transform.position.x)}, {Number(go.transform.position.y)}) hp {Number(d.getHp())}/{Number(d.maxhp)}"); break;
+                        case Damageable d: output.WriteLine($"unit {go.name} at {Place(go)} hp {Number(d.getHp())}/{Number(d.maxhp)}"); break;
+                        case CoinPickup _: case MedalPickup _: case WeaponPickup _: output.WriteLine($"pickup {go.name} at {Place(go)}"); break;
                     }
                 }
             }
         }
+
+        static string Place(GameObject go) => $"({Number(go.transform.position.x)}, {Number(go.transform.position.y)})";
 
         static string Number(float f) => (Mathf.Round(f * 10f) / 10f).ToString(CultureInfo.InvariantCulture);
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -15,7 +16,7 @@ namespace Game.Tests
         /// <summary>A fresh program at the title; the run the title would prepare; the battle loaded.
         /// Allies given are unlocked and chosen, as a player who rescued them before would.</summary>
         public static void Start(bool tutorial = false, Session.DIFFICULTY_MODE difficulty = Session.DIFFICULTY_MODE.NORMAL,
-            ShipDescriptor.SHIP_TYPE ship = ShipDescriptor.SHIP_TYPE.BASIC, int players = 1, params AllyDescriptor.AType[] allies)
+            ShipDescriptor.SHIP_TYPE ship = ShipDescriptor.SHIP_TYPE.BASIC, int players = 1, int seed = 1, params AllyDescriptor.AType[] allies)
         {
             Program.Restart(fresh: true);
             Host.Launcher.Start();
@@ -29,6 +30,7 @@ namespace Game.Tests
                 session.players[players == 1 ? 0 : i].SelectAlly(players == 1 ? i : 0, allies[i]);
             }
             session.settings.playTutorial = tutorial;
+            UnityEngine.Random.InitState(seed);
             SceneManager.LoadScene(Host.BattleScene.Name);
             PlayerLoop.RunFrame();
         }
@@ -60,6 +62,43 @@ namespace Game.Tests
 
         public static UbhBullet[] Bullets() =>
             PlayerLoop.Objects().Where(go => go.activeInHierarchy).Select(go => go.GetComponent<UbhBullet>()).Where(b => b != null && b.isActive).ToArray();
+
+        /// <summary>The active objects whose name starts so, in creation order.</summary>
+        public static GameObject[] Find(string name) =>
+            PlayerLoop.Objects().Where(go => go.activeInHierarchy && go.name.StartsWith(name)).ToArray();
+
+        /// <summary>Steers the first ship as a player on the stick would: full tilt towards the point (only up or
+        /// down when level), holding Attack when asked, until it is there, the condition holds or the time is up.</summary>
+        public static void Steer(Func<Vector3?> target, float seconds, bool fire = false, bool levelOnly = false, Func<bool> until = null)
+        {
+            if (!Ship.activeInHierarchy) return;
+            Rewired.Player input = Rewired.ReInput.players.GetPlayer(0);
+            input.SetButton("Attack", fire);
+            for (int i = 0; i < seconds * 60 && !(until?.Invoke() ?? false); i++)
+            {
+                Vector3 d = (target() ?? Ship.transform.position) - Ship.transform.position;
+                if (!fire && d.magnitude < 6f) break;
+                input.SetAxis("Move Horizontal", levelOnly || Mathf.Abs(d.x) < 4f ? 0f : Mathf.Sign(d.x));
+                input.SetAxis("Move Vertical", Mathf.Abs(d.y) < 4f ? 0f : Mathf.Sign(d.y));
+                PlayerLoop.RunFrame();
+            }
+            input.SetButton("Attack", false);
+            input.SetAxis("Move Horizontal", 0f);
+            input.SetAxis("Move Vertical", 0f);
+            PlayerLoop.RunFrame();
+        }
+
+        public static void FlyTo(float x, float y) => Steer(() => new Vector3(x, y), 5f);
+
+        /// <summary>The enemies the player sees and can hit, the wanted kind first, then the nearest.</summary>
+        public static Damageable[] Targets(string wanted = "") =>
+            Units().Where(d => !d.isPlayer && !d.isDead && d.GetComponent<Renderer>().isVisible && d.GetComponent<Collider2D>().enabled
+                    && d.transform.position.x > Ship.transform.position.x + 20f)
+                .OrderBy(d => d.name.StartsWith(wanted) ? 0 : 1).ThenBy(d => d.transform.position.x).ToArray();
+
+        /// <summary>Keeps level with the first target and fires until the condition holds.</summary>
+        public static void Hunt(float seconds, Func<bool> until, string wanted = "") =>
+            Steer(() => Targets(wanted).Select(d => (Vector3?)d.transform.position).FirstOrDefault(), seconds, true, true, until);
 
         /// <summary>Plays the conversation out: each line closed with Attack until no dialog is showing.</summary>
         public static void SkipDialogs()

@@ -32,7 +32,8 @@ namespace Game.Tests
             Battle.Run("hold Attack 0.1");
             Battle.Run("wait 0.6");
 
-            Assert.Equal(10f, second.GetComponent<Damageable>().getHp());
+            Damageable passed = second.GetComponent<Damageable>();
+            Assert.Equal(passed.maxhp, passed.getHp());
             Assert.Equal(7f, enemy.getHp());
         }
 

@@ -28,9 +28,16 @@ public class DialogBox : MonoBehaviour
     private float timeLeft;
     private bool slowedDown;
     private bool justShown;
+    // Lines asked for while a line that someone waits on is up take their turn after it, so every onClose is called
+    private readonly System.Collections.Generic.Queue<System.Action> waiting = new System.Collections.Generic.Queue<System.Action>();
 
     public void Show(string portraitName, string headerKey, string textKey, OnDialogClose _onClose = null, bool slowDown = false, float speed = 1f, ActiveBgType bg = ActiveBgType.None, bool semiTransparent = true)
     {
+        if (onClose != null && gameObject.activeSelf)
+        {
+            waiting.Enqueue(() => Show(portraitName, headerKey, textKey, _onClose, slowDown, speed, bg, semiTransparent));
+            return;
+        }
         gameObject.SetActive(true);
         portrait.sprite = getPortrait(portraitName);
         headerText.text = TranslationHandler.Translate(headerKey);
@@ -70,6 +77,7 @@ public class DialogBox : MonoBehaviour
     public void CloseWindowInstantly()
     {
         onClose = null;
+        waiting.Clear();
         RestoreTime();
         gameObject.SetActive(false);
     }
@@ -109,6 +117,10 @@ public class DialogBox : MonoBehaviour
         if (callback != null)
         {
             callback();
+        }
+        if (waiting.Count > 0 && onClose == null)
+        {
+            waiting.Dequeue()();
         }
     }
 
