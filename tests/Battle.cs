@@ -50,10 +50,10 @@ namespace Game.Tests
         }
 
         /// <summary>An enemy of that prefab standing at a point, as the managers spawn straight-flying ones.</summary>
-        public static Damageable Enemy(GameObject prefab, float x, float y, float speed = 0f)
+        public static Damageable Enemy(GameObject prefab, float x, float y, float speed = 0f, float angle = 90f)
         {
             Damageable[] before = Units();
-            Manager.SpawnStraightMovingShip(prefab, x, y, speed, Quaternion.Euler(0f, 0f, 90f));
+            Manager.SpawnStraightMovingShip(prefab, x, y, speed, Quaternion.Euler(0f, 0f, angle));
             return Units().Except(before).Single();
         }
 
