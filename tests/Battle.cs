@@ -16,7 +16,8 @@ namespace Game.Tests
         /// <summary>A fresh program at the title; the run the title would prepare; the battle loaded.
         /// Allies given are unlocked and chosen, as a player who rescued them before would.</summary>
         public static void Start(bool tutorial = false, Session.DIFFICULTY_MODE difficulty = Session.DIFFICULTY_MODE.NORMAL,
-            ShipDescriptor.SHIP_TYPE ship = ShipDescriptor.SHIP_TYPE.BASIC, int players = 1, int seed = 1, params AllyDescriptor.AType[] allies)
+            ShipDescriptor.SHIP_TYPE ship = ShipDescriptor.SHIP_TYPE.BASIC, int players = 1, int seed = 1, Action<Session> prepare = null,
+            params AllyDescriptor.AType[] allies)
         {
             Program.Restart(fresh: true);
             Host.Launcher.Start();
@@ -30,6 +31,7 @@ namespace Game.Tests
                 session.players[players == 1 ? 0 : i].SelectAlly(players == 1 ? i : 0, allies[i]);
             }
             session.settings.playTutorial = tutorial;
+            prepare?.Invoke(session);
             UnityEngine.Random.InitState(seed);
             SceneManager.LoadScene(Host.BattleScene.Name);
             PlayerLoop.RunFrame();

@@ -7,18 +7,136 @@ namespace Game.Tests
     /// <summary>The rules the battle's jobs rest on, in the tutorial's quiet first seconds.</summary>
     public class BattleRulesTests
     {
-        [Fact]
-        public void BulletTakesItsDamageWithTheSessionsModifiersAndGoesBackToThePool()
+        [Theory]
+        [InlineData(Session.DIFFICULTY_MODE.EASY, 1.5f, 30f)]
+        [InlineData(Session.DIFFICULTY_MODE.NORMAL, 1f, 20f)]
+        [InlineData(Session.DIFFICULTY_MODE.INSANE, 1f, 20f)]
+        public void BulletTakesItsDamageWithTheSessionsModifiersAndGoesBackToThePool(Session.DIFFICULTY_MODE difficulty, float damage, float shipHp)
         {
-            Battle.Start(tutorial: true, difficulty: Session.DIFFICULTY_MODE.EASY);
+            Battle.Start(tutorial: true, difficulty: difficulty);
             Damageable enemy = Battle.Enemy(Battle.Manager.transportPrefab, 0f, 0f);
 
             Battle.Run("hold Attack 0.1");
             Assert.Single(Battle.Bullets());
             Battle.Run("wait 0.5");
 
-            Assert.Equal(8f - 1.5f, enemy.getHp());
+            Assert.Equal(8f - damage, enemy.getHp());
             Assert.Empty(Battle.Bullets());
+            Assert.Equal(shipHp, Battle.Ship.GetComponent<Damageable>().maxhp);   // easy mode's ships last half again
+        }
+
+        [Theory]
+        [InlineData(Session.DIFFICULTY_MODE.EASY, false, 4, 1, 12f, 12f)]
+        [InlineData(Session.DIFFICULTY_MODE.NORMAL, false, 5, 4, 12f, 12f)]
+        [InlineData(Session.DIFFICULTY_MODE.INSANE, false, 5, 8, 6f, 6f)]
+        [InlineData(Session.DIFFICULTY_MODE.NORMAL, true, 6, 4, 6f, 12f)]
+        public void WavesAndSpawnLimitsFollowTheDifficultyAndTheTeam(Session.DIFFICULTY_MODE difficulty, bool owlKnown, int waves, int smallUnits, float minorDelay, float majorDelay)
+        {
+            // four waves, a minor spawn each 3 s, a major one each 6 s, twice as slow below insane, twice again with no ally
+            Battle.Start(difficulty: difficulty, prepare: s =>
+            {
+                if (!owlKnown) return;
+                s.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] = AllyDescriptor.AllyUnlockStatus.KNOW_ALL;
+                s.players[0].SelectAlly(0, AllyDescriptor.AType.OWL_BRUTE);
+            });
+            GenericLevelManager level = Battle.Manager.activeLevel;
+
+            Assert.Equal(waves, level.wavesLeft);
+            Assert.Equal(smallUnits, level.getSmallUnitAmountLimit());
+            Assert.Equal(minorDelay, level.getMinorSpawnDelay());
+            Assert.Equal(majorDelay, level.getMajorSpawnDelay());
+        }
+
+        [Fact]
+        public void MinorWavesComeWhileFewUnitsAreLeftAndStrongOnesWaitForTheBigUnit()
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
+            Battle.Run("wait 1");
+            Battle.Run("press Attack");
+            Battle.SkipDialogs();
+            GenericLevelManager level = Battle.Manager.activeLevel;
+
+            Battle.Frames(1);
+            Assert.True(Battle.Manager.smallUnits > level.getSmallUnitAmountLimit());   // a row or three at once
+            int units = Battle.Manager.smallUnits;
+            Battle.Frames(30);
+            Assert.True(Battle.Manager.smallUnits <= units);                               // no more while they live
+
+            Battle.Manager.bigUnits = 1;
+            Assert.False(level.canSpawnStrongEnemies());
+        }
+
+        [Fact]
+        public void ComboGrowsWithTheScoreAndAHitOnTheShipWearsItDown()
+        {
+            Battle.Start(tutorial: true);
+            Session session = Battle.Session;
+            Damageable ship = Battle.Ship.GetComponent<Damageable>();
+
+            Battle.Manager.IncreaseScore(100);                   // x1.5 in normal mode fills the gauge and more
+            Assert.Equal((150ul, 2ul), (session.currentScore, session.comboMeter));
+            Battle.Manager.IncreaseScore(100);
+            Assert.Equal((450ul, 3ul), (session.currentScore, session.comboMeter));
+            Battle.Frames(1);
+            Assert.Contains("text: x3", Battle.Screen());
+
+            ship.TakeDamage(1f);
+            Assert.Equal(2ul, session.comboMeter);
+            Assert.Equal(0.7f, session.comboFill, 4);
+            ship.TakeDamage(1f);                                  // the flash after a hit shields it
+            Assert.Equal(0.7f, session.comboFill, 4);
+            Battle.Run("wait 0.5");
+            ship.TakeDamage(1f);
+            Assert.Equal((2ul, 0.5f), (session.comboMeter, (float)System.Math.Round(session.comboFill, 4)));
+        }
+
+        [Fact]
+        public void ConversationShowsItsLinesOneByOneThenCallsBack()
+        {
+            Battle.Start();
+            Battle.Run("wait 1");
+            Battle.Run("press Attack");
+            Battle.SkipDialogs();
+            int called = 0;
+
+            Battle.Manager.eventManager.StartConversation(new ConversationManager.Converastion(new[]
+            {
+                new ConversationManager.ConversationLine("robo_name", "robo_normal", "tutorial_start_1"),
+                new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_start_2"),
+            }, false, () => called++));
+            Assert.Contains("text: Where am I?", Battle.Screen());
+            Battle.Run("wait 0.1");
+            Battle.Run("press Attack");
+            Assert.Contains("text: Simulation AI", Battle.Screen());
+            Assert.Equal(0, called);
+            Battle.Run("wait 4");
+
+            Assert.Equal(1, called);
+            Assert.False(Battle.Manager.showingDialogs);
+        }
+
+        [Fact]
+        public void LevelBackgroundDriftsFrameByFrameAndAShakenCameraComesBack()
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
+            Battle.Run("wait 1");
+            Battle.Run("press Attack");
+            var level = (SpaceLevel1Manager)Battle.Manager.activeLevel;
+            Transform nebula = level.mainSpaceBackground.transform, cloud = level.parallaxHolder.GetComponentInChildren<SpriteRenderer>().transform;
+            Vector3 n0 = nebula.position, c0 = cloud.position;
+
+            Battle.Frames(1);
+            Assert.Equal(n0.x - 2f / 60f, nebula.position.x, 3);
+            Assert.Equal(c0.x + level.parallaxHolder.cloudSpeed / 60f, cloud.position.x, 3);
+            Battle.Frames(1);
+            Assert.Equal(c0.x + 2f * level.parallaxHolder.cloudSpeed / 60f, cloud.position.x, 3);
+
+            Camera camera = Camera.main;
+            EffectDirector.activeDirector.camera.Shake(8f, 0.5f);
+            Battle.Frames(2);
+            Assert.NotEqual(new Vector3(0f, 0f, -10f), camera.transform.position);
+            Battle.Run("wait 0.5");
+            Assert.Equal(new Vector3(0f, 0f, -10f), camera.transform.position);
         }
 
         [Fact]
