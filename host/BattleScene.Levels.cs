@@ -70,6 +70,7 @@ namespace Host
         static void Levels(TextMeshProUGUI tutorialText)
         {
             enemyBullet = Bullet("EnemyBullet", EnemyBullets, 1f, 6f, 6f);
+            Enemies();
             manager.possiblePaths = new[] { Route("UpperPath", 1f), Route("LowerPath", -1f) };
             Tutorial(tutorialText);
             manager.gameLevels = Enumerable.Range(0, 8).Select(i =>
@@ -80,7 +81,7 @@ namespace Host
             }).ToArray();
         }
 
-        // ---------- enemies ----------
+        // ---------- enemies: the ones the levels share, in MasterLevelManager ----------
 
         static GameObject Enemy(string name, float w, float h, float hp, ulong score, int layer = ShipsEnemy, float coins = 0.3f)
         {
@@ -217,7 +218,6 @@ namespace Host
 
         static void SpaceLevel1(Level level)
         {
-            Enemies();
             var l = level.root.AddComponent<SpaceLevel1Manager>();
             (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (4, 3f, 6f, 2f);
             (l.bgColor, l.parallaxHolder) = (new Color(0.05f, 0.05f, 0.15f), level.clouds);

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -180,6 +182,26 @@ namespace Game.Tests
             Assert.False(fighter.gameObject.activeSelf);
 
             Assert.Same(fighter, Battle.Enemy(Battle.Manager.basicFighterPrefab, 300f, 150f));
+        }
+    
+
+        public static IEnumerable<object[]> Weapons() => Enum.GetValues<WeaponDescriptor.WEAPON_TYPE>().Select(w => new object[] { w });
+
+        /// <summary>Every weapon in BonusHandler's arrays, guns, railgun and lasers alike, equipped as a pickup or the
+        /// ship's default would be, hurts what stands in front of the ship.</summary>
+        [Theory]
+        [MemberData(nameof(Weapons))]
+        public void EveryWeaponHitsWhatIsInFront(WeaponDescriptor.WEAPON_TYPE type)
+        {
+            Battle.Start(tutorial: true);
+            Battle.Manager.bonusHandler.EquipWeapon(type, Battle.Ship.GetComponent<ShipControls>());
+            GameObject barricade = Battle.Manager.gameLevels[0].GetComponent<SpaceLevel1Manager>().barricadePrefab;
+            Damageable target = Battle.Enemy(barricade, 0f, 0f, angle: 0f);
+
+            Battle.Run("hold Attack 1");
+
+            Assert.Equal(type, Battle.Session.players[0].selectedWeapon);
+            Assert.True(target.getHp() < target.maxhp, type + " did not hit");
         }
     }
 }
