@@ -73,6 +73,24 @@ namespace Game.Tests
     
 
         [Fact]
+        public void WithThePriestAlongTheMidLevelBringsAWeaponTransportAndAPlotTalkThatAdvancesTheirBond()
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, allies: AllyDescriptor.AType.ALLIGATOR_PRIEST);
+            Battle.Run("wait 1");
+            Battle.Run("press Attack");
+            Battle.SkipDialogs();
+            GenericLevelManager level = Battle.Manager.activeLevel;
+            level.wavesLeft = level.levelWaveAmount / 2 + 1;        // the first waves flown: the next one is the middle
+
+            Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
+            Assert.Contains("text: Good to have you with us.", Battle.Screen());
+            Assert.Single(Battle.Find("Transport").Concat(Battle.Find("WeaponCrate")));   // flying in, or shot down and dropping its weapon
+            Battle.SkipDialogs();
+
+            Assert.Equal(1, Battle.Session.allyProgress[(int)AllyDescriptor.AType.PLAYER][(int)AllyDescriptor.AType.ALLIGATOR_PRIEST]);
+        }
+
+        [Fact]
         public void BossFallsThenAPerkTakenEndsTheLevelWhichSavesAndLoadsTheNext()
         {
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
