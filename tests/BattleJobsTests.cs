@@ -41,7 +41,6 @@ namespace Game.Tests
             Assert.Equal("BattleScene", SceneManager.GetActiveScene().name);
             Assert.IsType<SpaceLevel1Manager>(Battle.Manager.activeLevel);
         }
-    
 
         [Fact]
         public void FirstLevelRunsItsWavesRescuesThePriestWithItsConversationAndWarnsOfTheBoss()
@@ -70,7 +69,6 @@ namespace Game.Tests
             Assert.Contains("text: Warning: boss approaching!", screen);
             Assert.Equal(0, level.wavesLeft);
         }
-    
 
         [Fact]
         public void WithThePriestAlongTheMidLevelBringsAWeaponTransportAndAPlotTalkThatAdvancesTheirBond()
@@ -117,7 +115,6 @@ namespace Game.Tests
             Assert.Equal(1, Battle.Session.levelNum);
             Assert.Equal(new[] { perk }, Battle.Session.players[0].selectedPickups);
         }
-    
 
         [Fact]
         public void ShipFliesOnTheStickItsBulletsKillAndEnemyBulletsHitIt()
@@ -138,7 +135,6 @@ namespace Game.Tests
             Assert.True(ship.getHp() < ship.maxhp);
             Assert.Contains($"hp {ship.getHp()}/{ship.maxhp}", Battle.Screen());
         }
-    
 
         /// <summary>Ships three to six lie past the demo's choice: the test picks them itself.</summary>
         [Theory]
@@ -184,7 +180,6 @@ namespace Game.Tests
                     break;
             }
         }
-    
 
         [Fact]
         public void FormationChangeLinesTheAlliesUpBehindTheShip()
@@ -224,7 +219,6 @@ namespace Game.Tests
             Assert.Equal(weapon.wType, Battle.Ship.GetComponentInChildren<WeaponRegistrator>().wType);
             Assert.Empty(Battle.Find("WeaponCrate"));
         }
-    
 
         [Fact]
         public void AlliesFireWithTheShipAndThePriestsHitsChargeItsHeal()
@@ -292,7 +286,6 @@ namespace Game.Tests
         {
             for (int i = 0; i < times; i++) hit();
         }
-    
 
         [Fact]
         public void KillsScoreWithTheComboAndDropCoinsThatTheShipCollects()

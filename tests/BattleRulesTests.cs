@@ -183,7 +183,6 @@ namespace Game.Tests
 
             Assert.Same(fighter, Battle.Enemy(Battle.Manager.basicFighterPrefab, 300f, 150f));
         }
-    
 
         public static IEnumerable<object[]> Weapons() => Enum.GetValues<WeaponDescriptor.WEAPON_TYPE>().Select(w => new object[] { w });
 
