@@ -13,6 +13,7 @@ namespace Host
         {
             PlayerLoop.Reset();
             SceneManager.RegisterBuilder("TitleScreen", TitleScreen.Build);
+            SceneManager.RegisterBuilder(BattleScene.Name, BattleScene.Build);
             SceneManager.LoadScene(FirstScene);
             PlayerLoop.RunFrame();
         }
