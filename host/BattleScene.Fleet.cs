@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static Host.Parts;
 using static WeaponDescriptor.WEAPON_TYPE;
 
 namespace Host

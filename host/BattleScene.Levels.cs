@@ -5,6 +5,7 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using static Host.Parts;
 
 namespace Host
 {

@@ -9,6 +9,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using AType = AllyDescriptor.AType;
+using static Host.Parts;
 
 namespace Host
 {
@@ -22,7 +23,7 @@ namespace Host
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             camera.transform.position = new Vector3(0f, 0f, -10f);
-            Audio();
+            Music();
 
             var title = Ui<TitleScreenMenu>("Canvas", null);
             Transform canvas = title.transform;
@@ -72,22 +73,6 @@ namespace Host
             modal.menu = Menu("Answers", modal.transform, null, Button("FirstAnswer", modal.ChooseFirst), Button("SecondAnswer", modal.ChooseSecond));
             modal.firstAnswerText = Label("FirstAnswerText", modal.menu.buttons[0].transform);
             modal.secondAnswerText = Label("SecondAnswerText", modal.menu.buttons[1].transform);
-        }
-
-        /// <summary>The music player (kept across loads) and its library of blank clips.</summary>
-        static void Audio()
-        {
-            var go = new GameObject("MusicHandler");
-            var handler = go.AddComponent<MusicHandler>();
-            handler.musicSource = go.AddComponent<AudioSource>();
-            handler.soundSources = new[] { go.AddComponent<AudioSource>(), go.AddComponent<AudioSource>() };
-            var holder = new GameObject("MusicHolder").AddComponent<MusicHolder>();
-            holder.mainMenuTheme = Clip("mainMenuTheme");
-            holder.finalBattleTheme = Clip("finalBattleTheme");
-            holder.battleStart = Clip("battleStart");
-            holder.soundtracks = new[] { Clip("soundtrack") };
-            holder.buttonConfirm = Clip("buttonConfirm");
-            holder.buttonCancel = Clip("buttonCancel");
         }
 
         /// <summary>The allies' recordings: a top row by ally type, then a row of the ally's relations with heart bars.</summary>
@@ -178,46 +163,10 @@ namespace Host
 
         // ---------- shapes ----------
 
-        static GameObject Node(string name, Transform parent, bool active = true)
-        {
-            var go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
-
-        static T Ui<T>(string name, Transform parent) where T : Component => Node(name, parent).AddComponent<T>();
-
         static T Hidden<T>(T c) where T : Component
         {
             c.gameObject.SetActive(false);
             return c;
-        }
-
-        static Text Label(string name, Transform parent, string text = "")
-        {
-            Text label = Ui<Text>(name, parent);
-            label.text = text;
-            return label;
-        }
-
-        static AudioClip Clip(string name) => new AudioClip { name = name };
-
-        static Button Button(string name, UnityAction click, UnityAction select = null)
-        {
-            Button b = Ui<Button>(name, null);
-            b.onClick.AddListener(click);
-            if (select != null) Trigger(b, EventTriggerType.Select, select);
-            return b;
-        }
-
-        static void Trigger(Component target, EventTriggerType id, UnityAction call)
-        {
-            EventTrigger trigger = target.GetComponent<EventTrigger>() ?? target.gameObject.AddComponent<EventTrigger>();
-            var entry = new EventTrigger.Entry { eventID = id };
-            entry.callback.AddListener(data => call());
-            trigger.triggers.Add(entry);
         }
 
         static Toggle Toggle(string name, bool isOn, UnityAction<bool> changed)
@@ -243,19 +192,6 @@ namespace Host
             window.name = Label(name + "Name", window.transform);
             window.description = Label(name + "Text", window.transform);
             return window;
-        }
-
-        /// <summary>A menu whose items are its children, a cursor, and Special calling back.</summary>
-        static GamepadMenu Menu(string name, Transform parent, UnityAction back, params Selectable[] items)
-        {
-            GamepadMenu menu = Ui<GamepadMenu>(name, parent);
-            menu.selector = Ui<Selector>(name + "Cursor", menu.transform);
-            menu.selectionIndicator = (RectTransform)menu.selector.transform;
-            foreach (Selectable item in items) item.transform.SetParent(menu.transform, false);
-            menu.buttons = items;
-            menu.onBackButton = new UnityEvent();
-            if (back != null) menu.onBackButton.AddListener(back);
-            return menu;
         }
 
         static GamepadMultiRowMenu Grid(string name, Transform parent, UnityAction back, params Selectable[][] rows)
