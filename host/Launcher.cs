@@ -14,6 +14,7 @@ namespace Host
             PlayerLoop.Reset();
             SceneManager.RegisterBuilder("TitleScreen", TitleScreen.Build);
             SceneManager.RegisterBuilder(BattleScene.Name, BattleScene.Build);
+            SceneManager.RegisterBuilder(ThankYouScene.Name, ThankYouScene.Build);
             SceneManager.LoadScene(FirstScene);
             PlayerLoop.RunFrame();
         }

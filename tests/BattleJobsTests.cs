@@ -341,16 +341,12 @@ namespace Game.Tests
             Assert.Equal(new[] { AllyDescriptor.AType.ALLIGATOR_PRIEST }, Battle.Session.players[0].deadAllies);
         }
 
-        /// <summary>Stands in for the title's own builder, which is not this file's concern.</summary>
-        static void TitleStandIn() => SceneManager.RegisterBuilder("TitleScreen", () => new GameObject("Title"));
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public void ShipShotDownEndsTheRunInTheDefeatMenuForARetryOrTheTitle(bool retry)
         {
             Battle.Start();
-            TitleStandIn();
             Battle.Run("wait 1");
             Battle.Run("press Attack");
             Battle.SkipDialogs();
@@ -385,7 +381,6 @@ namespace Game.Tests
         public void PauseStopsTheGameResumesOnPauseAndQuitsToTheTitleOnYes()
         {
             Battle.Start(tutorial: true);
-            TitleStandIn();
             Battle.Run("press Pause");
             float paused = Time.time;
             Battle.Run("wait 0.5");

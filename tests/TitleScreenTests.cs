@@ -20,15 +20,13 @@ namespace Game.Tests
             ["left"] = "axis \"Move Horizontal\" -1 0.2", ["right"] = "axis \"Move Horizontal\" 1 0.2",
         };
 
-        /// <summary>A new start of the program on the title screen; prepare sets up the save first. The battle has
-        /// its own builder: a blank one stands in, so that the switch to it shows.</summary>
+        /// <summary>A new start of the program on the title screen; prepare sets up the save first.</summary>
         static Session Start(Action<Session> prepare = null, bool fresh = true)
         {
             Program.Restart(fresh);
             Session session = Session.getInstance();
             prepare?.Invoke(session);
             Host.Launcher.Start();
-            SceneManager.RegisterBuilder("BattleScene", () => { });
             return session;
         }
 
