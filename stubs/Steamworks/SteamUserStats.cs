@@ -11,7 +11,8 @@ namespace Steamworks
 
         public static bool SetAchievement(string pchName)
         {
-            if (achieved.Add(pchName)) Console.WriteLine("Steam: achievement " + pchName + " set");
+            achieved.Add(pchName);
+            Console.WriteLine("Steam: achievement " + pchName + " set");
             return true;
         }
 
