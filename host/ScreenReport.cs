@@ -6,6 +6,7 @@ using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -27,7 +28,7 @@ namespace Host
                         case TMP_Text t when t.text.Length > 0: output.WriteLine($"text: {t.text}"); break;
                         case Toggle t: output.WriteLine($"toggle {go.name}: {(t.isOn ? "on" : "off")}{State(t)}"); break;
                         case Slider s: output.WriteLine($"slider {go.name}: {s.value.ToString(CultureInfo.InvariantCulture)}{State(s)}"); break;
-                        case Selectable s when Selectable.current == s || !s.interactable: output.WriteLine($"item {go.name}{State(s)}"); break;
+                        case Selectable s when Selected(s) || !s.interactable: output.WriteLine($"item {go.name}{State(s)}"); break;
                         case Damageable d: output.WriteLine($"unit {go.name} at {Place(go)} hp {Number(d.getHp())}/{Number(d.maxhp)}"); break;
                         case CoinPickup _: case MedalPickup _: case WeaponPickup _: output.WriteLine($"pickup {go.name} at {Place(go)}"); break;
                     }
@@ -41,6 +42,8 @@ namespace Host
 
         static string Number(float f) => (Mathf.Round(f * 10f) / 10f).ToString(CultureInfo.InvariantCulture);
 
-        static string State(Selectable s) => (Selectable.current == s ? " (selected)" : "") + (s.interactable ? "" : " (disabled)");
+        static bool Selected(Selectable s) => EventSystem.current.currentSelectedGameObject == s.gameObject;
+
+        static string State(Selectable s) => (Selected(s) ? " (selected)" : "") + (s.interactable ? "" : " (disabled)");
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Rewired;
@@ -29,7 +31,7 @@ public class DialogBox : MonoBehaviour
     private bool slowedDown;
     private bool justShown;
     // Lines asked for while a line that someone waits on is up take their turn after it, so every onClose is called
-    private readonly System.Collections.Generic.Queue<System.Action> waiting = new System.Collections.Generic.Queue<System.Action>();
+    private readonly Queue<Action> waiting = new Queue<Action>();
 
     public void Show(string portraitName, string headerKey, string textKey, OnDialogClose _onClose = null, bool slowDown = false, float speed = 1f, ActiveBgType bg = ActiveBgType.None, bool semiTransparent = true)
     {

@@ -39,6 +39,14 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData { }
     public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
 
+    /// <summary>The event system's selection: the item that Select() last picked.</summary>
+    public class EventSystem
+    {
+        public static EventSystem current { get; } = new EventSystem();
+        internal UI.Selectable selected;
+        public GameObject currentSelectedGameObject => selected ? selected.gameObject : null;
+    }
+
     public enum EventTriggerType { Select, Deselect }
 
     /// <summary>The listeners an object runs when it is selected or deselected.</summary>
@@ -86,15 +94,13 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        /// <summary>The event system's selected item.</summary>
-        public static Selectable current { get; private set; }
         public bool interactable = true;
 
         public virtual void Select()
         {
-            if (current == this) return;
-            Selectable previous = current;
-            current = this;
+            Selectable previous = EventSystem.current.selected;
+            if (previous == this) return;
+            EventSystem.current.selected = this;
             var data = new BaseEventData();
             if (previous)
             {

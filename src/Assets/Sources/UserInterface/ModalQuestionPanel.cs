@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 public class ModalQuestionPanel : MonoBehaviour
 {
@@ -24,9 +25,10 @@ public class ModalQuestionPanel : MonoBehaviour
 
     public void Show(string question, string firstAnswer, string secondAnswer, Action _firstAction, Action _secondAction = null, bool callerHandlesMenus = false)
     {
-        if (!gameObject.activeSelf && !callerHandlesMenus && Selectable.current != null && Selectable.current.transform.parent != null)
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        if (!gameObject.activeSelf && !callerHandlesMenus && selected != null && selected.transform.parent != null)
         {
-            GamepadMenu origin = Selectable.current.transform.parent.GetComponent<GamepadMenu>();
+            GamepadMenu origin = selected.transform.parent.GetComponent<GamepadMenu>();
             if (origin != null && origin != menu)
             {
                 blockedMenu = origin;
