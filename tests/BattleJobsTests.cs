@@ -55,6 +55,7 @@ namespace Game.Tests
 
             Battle.Hunt(60f, () => Battle.Find("Rescue_priest").Length > 0, "Transport");
             Assert.Equal(level.levelWaveAmount / 2, level.wavesLeft);
+            Assert.False(level.parallaxHolder.cloudsEnabled);       // the sky clears for the rescue
             Battle.Run("wait 3");                                  // the pickup comes to the middle
             Battle.FlyTo(0f, 0f);
             Battle.Run("press Pickup");
@@ -68,6 +69,7 @@ namespace Game.Tests
             Assert.Contains("text: WARNING", screen);
             Assert.Contains("text: Warning: boss approaching!", screen);
             Assert.Equal(0, level.wavesLeft);
+            Assert.Empty(level.parallaxHolder.GetComponentsInChildren<SpriteRenderer>());
         }
 
         [Fact]

@@ -235,6 +235,10 @@ namespace Game.Tests
             screen = Play("back; down; attack; attack; down*3; attack; down*2; left");
             Assert.Contains("text: Player 2 vibration: 90%", screen);
             Assert.Contains("item Settings (selected)", Play("back; back"));
+            MusicHandler music = MusicHandler.currentHandler;
+            Assert.True(music.musicSource.mute);
+            Assert.Equal(0.05f, music.musicSource.volume, 3);
+            Assert.All(music.soundSources, s => Assert.True(s.mute));
 
             Program.Restart(fresh: false);
             Settings saved = Session.getInstance().settings;
