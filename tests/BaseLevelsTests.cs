@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Levels six to eight, their bosses and the endings. They lie behind the demo's check: each test begins
+    /// there as its own doing.</summary>
+    public class BaseLevelsTests
+    {
+        /// <summary>A battle on the first level, stopped once its intro is skipped and its objective told; then the
+        /// manager handed gameLevels[n] as its Awake hands the saved level, and that level's own lines played.</summary>
+        static GenericLevelManager Behind(int n)
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
+            Battle.Run("wait 1");
+            Battle.Run("press Attack");
+            MasterLevelManager m = Battle.Manager;
+            m.activeLevel.gameObject.SetActive(false);
+            Battle.SkipDialogs();
+            Battle.Session.levelNum = n;
+            m.gameLevels[n].SetActive(true);
+            m.activeLevel = m.gameLevels[n].GetComponent<GenericLevelManager>();
+            Battle.Frames(1);
+            Battle.SkipDialogs();
+            return m.activeLevel;
+        }
+
+        /// <summary>The lines the Steam stand-in printed while playing.</summary>
+        static string Steam(Action play)
+        {
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { play(); }
+            finally { Console.SetOut(console); }
+            return string.Join("\n", output.ToString().Split('\n').Where(l => l.StartsWith("Steam:")).Select(l => l.TrimEnd()));
+        }
+
+        /// <summary>The boss of the level once it is on its way in.</summary>
+        static T Boss<T>(GenericLevelManager level) where T : Component
+        {
+            Battle.Hunt(30f, () => level.spawnedBossReference != null);
+            return level.spawnedBossReference.GetComponent<T>();
+        }
+
+        /// <summary>Fires level with the point until the condition holds.</summary>
+        static void FireAt(Func<Vector3> point, float seconds, Func<bool> until = null) =>
+            Battle.Steer(() => point(), seconds, fire: true, levelOnly: true, until: until);
+
+        [Fact]
+        public void SecondGroundLevelRunsItsWavesToTheShieldedBossWhoseFallReachesSteam()
+        {
+            var level = Assert.IsType<GroundLevel2Manager>(Behind(5));
+            Assert.Equal(3, level.wavesLeft);
+
+            string steam = Steam(() =>
+            {
+                Battle.Hunt(120f, () => level.bossSpawned);
+                Assert.Equal(0, level.wavesLeft);
+                Assert.Contains("text: Warning: boss approaching!", Battle.Screen());
+                var boss = Boss<ShieldedBoss>(level);
+                // over its shield, then wherever its cannons take it
+                FireAt(() => boss.transform.position + new Vector3(0f, boss.shield.activeInHierarchy ? 40f : 0f), 60f, () => boss.damageable.isDead);
+                Battle.Run("wait 3");
+            });
+
+            Assert.Equal("Steam: achievement achievement_boss_6_dead set", steam);
+            Assert.Equal(6, Battle.Find("Award").Length);
+        }
+
+        [Fact]
+        public void ShieldTakesTheShotsAtTheBossUntilABashEndsWithItUnderFourFifthsThenItsCannonsOpen()
+        {
+            var level = Assert.IsType<GroundLevel2Manager>(Behind(5));
+            level.wavesLeft = 1;                                    // the next wave is the boss
+            var boss = Boss<ShieldedBoss>(level);
+            Battle.FlyTo(Battle.Ship.transform.position.x, 0f);
+
+            FireAt(() => boss.transform.position, 9f);
+            Assert.Equal(boss.damageable.maxhp, boss.damageable.getHp());
+            Assert.True(boss.shield.activeSelf);
+            Assert.Contains(Battle.Find("Crate"), c => Mathf.Abs(c.transform.position.y) == 136f);   // summoned while it bashes
+
+            FireAt(() => boss.transform.position + new Vector3(0f, 40f), 30f, () => !boss.shield.activeSelf);
+            Assert.InRange(boss.damageable.getHpPercentage(), 0f, 0.8f);
+            Assert.True(boss.stage2weapons.activeSelf);
+        }
+
+        [Fact]
+        public void CrateDriftsAwayFromItsBurningEnginesAndFallsApartWithTheLast()
+        {
+            Battle.Start(tutorial: true);
+            Battle.Manager.gameLevels[5].GetComponent<GroundLevel2Manager>().SpawnBox(true);
+            var crate = Battle.Find("Crate").Single().GetComponent<FlyingCrate>();
+            Battle.Run("wait 1");
+            Near(new Vector3(340f, 85f), crate.transform.position);
+
+            crate.topEngine.TakeDamage(crate.topEngine.maxhp);
+            Battle.Run("wait 1");
+            Near(new Vector3(290f, 135f), crate.transform.position);
+            crate.rightEngine.TakeDamage(crate.rightEngine.maxhp);
+            crate.bottomEngine.TakeDamage(crate.bottomEngine.maxhp);
+            Assert.Empty(Battle.Find("Crate"));
+        }
+
+        static void Near(Vector3 expected, Vector3 actual) => Assert.InRange(Vector3.Distance(expected, actual), 0f, 1f);
+    }
+}
