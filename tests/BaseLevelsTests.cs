@@ -108,5 +108,54 @@ namespace Game.Tests
         }
 
         static void Near(Vector3 expected, Vector3 actual) => Assert.InRange(Vector3.Distance(expected, actual), 0f, 1f);
+
+        [Fact]
+        public void FirstBaseLevelRunsItsWavesAndMineFieldsToTheSpiderWhoseFallReachesSteam()
+        {
+            var level = Assert.IsType<BaseLevel1Manager>(Behind(6));
+
+            string steam = Steam(() =>
+            {
+                string mine = Battle.Manager.spaceBaseMine.name;
+                Battle.Hunt(30f, () => Battle.Find(mine).Length > 0);
+                Assert.InRange(Battle.Find(mine).Length, 40, 96);            // a field of mines drifting in
+                Battle.Hunt(150f, () => level.bossSpawned);
+                Assert.Equal(0, level.wavesLeft);
+                var spider = Boss<SpiderBoss>(level);
+                Battle.Hunt(60f, () => spider.activeEyes == 0, "Eye");
+                Battle.Hunt(60f, () => spider.curState == SpiderBoss.BossState.DEAD, "Pilot");
+                Battle.Run("wait 7");
+            });
+
+            Assert.Equal("Steam: achievement achievement_boss_7_dead set", steam);
+            Assert.Equal(6, Battle.Find("Award").Length);
+        }
+
+        [Fact]
+        public void SpiderPilotOpensOnlyOnceEveryEyeIsOutEachEyeCallsAFighterAndThenItCharges()
+        {
+            var level = Assert.IsType<BaseLevel1Manager>(Behind(6));
+            level.wavesLeft = 0;
+            var spider = Boss<SpiderBoss>(level);
+            Battle.Run("wait 2.5");
+            Damageable pilot = spider.mainDamageableForStats;
+
+            FireAt(() => pilot.transform.position, 1f);             // between the eyes
+            Assert.Equal(pilot.maxhp, pilot.getHp());
+            int fighters = TargetingFighters();
+            foreach (Damageable eye in spider.eyes) eye.TakeDamage(eye.maxhp);
+            Assert.Equal(fighters + spider.eyes.Length, TargetingFighters());
+            Battle.Frames(2);
+
+            Assert.Equal(SpiderBoss.BossState.STAGE2, spider.curState);
+            Assert.True(spider.Stage2Weapons.activeSelf);
+            Assert.False(spider.Stage1Weapons.activeSelf);
+            FireAt(() => pilot.transform.position, 1f);
+            Assert.True(pilot.getHp() < pilot.maxhp);
+            Battle.Run("wait 5.5");                                 // braced, then the lunge
+            Assert.InRange(spider.transform.position.x, -120f, 0f);
+        }
+
+        static int TargetingFighters() => Battle.Units().Count(u => u.GetComponent<TargetingEnemy>() != null);
     }
 }
