@@ -99,7 +99,7 @@ public class BonusHandler : MonoBehaviour
         GameObject gO = levelAwardPrefab;
         GameObject pickupObject = IxnenexPoolManager.Create(gO, new Vector3(x, y, 0), Quaternion.identity);
         PickupTooltipUI pT = Instantiate(pickupUIPrefabBonus, uiParent);
-        pickupObject.GetComponent<WeaponPickup>().Init(pickupEffect, pickupObject, pT, desc, false, true);
+        pickupObject.GetComponent<WeaponPickup>().Init(pickupEffect, pickupObject, pT, TranslationHandler.Translate(desc), false, true);
     }
 
     public void CreateLevelAwardPrefab(float x, float y, ref List<PickupDescriptor.PICKUP_TYPE> possiblePickups){
