@@ -157,5 +157,68 @@ namespace Game.Tests
         }
 
         static int TargetingFighters() => Battle.Units().Count(u => u.GetComponent<TargetingEnemy>() != null);
+
+        [Fact]
+        public void SecondBaseLevelRunsItsWavesBarricadesAndMissilesToTheKingWhoseFallReachesSteam()
+        {
+            var level = Assert.IsType<BaseLevel2Manager>(Behind(7));
+            Assert.Same(MusicHolder.instance.finalBattleTheme, MusicHandler.currentHandler.musicSource.clip);
+
+            string steam = Steam(() =>
+            {
+                MasterLevelManager m = Battle.Manager;
+                Battle.Hunt(60f, () => Battle.Find(m.carrierMissilePrefab.name).Length > 0 && Battle.Find(m.shootingBarricadePrefab.name).Length > 0);
+                Battle.Hunt(120f, () => level.bossSpawned);
+                Assert.Contains("text: Warning: final boss approaching!", Battle.Screen());
+                var king = Boss<FinalBoss>(level);
+                Battle.Hunt(60f, () => king.damageable.isDead, "FinalBoss");
+            });
+
+            Assert.Equal("Steam: achievement achievement_boss_8_dead set", steam);
+        }
+
+        /// <summary>The ending's orbs: survival only beside destruction, and only with more than three allies known in
+        /// full (the test's own doing, past the demo's two).</summary>
+        [Theory]
+        [InlineData(false, 3, "Mission complete: destruction.", "achievement_death_ending")]
+        [InlineData(true, 4, "Mission complete: survival.", "achievement_happy_ending")]
+        public void FinalBossDownTheFleetPicksAnEndingOrbAndTheGameIsComplete(bool survival, int knownAllies, string text, string achievement)
+        {
+            var level = Assert.IsType<BaseLevel2Manager>(Behind(7));
+            level.wavesLeft = 0;                                    // the waves flown: the next one is the king
+            for (int a = 1; a <= knownAllies; a++) Battle.Session.allyUnlockStatus[a] = AllyDescriptor.AllyUnlockStatus.KNOW_ALL;
+            Damageable king = Boss<Damageable>(level);
+            Battle.Run("wait 4");                                   // in its place
+            king.TakeDamage(king.maxhp);
+            Battle.SkipDialogs();
+            Battle.Run("wait 2.5");
+
+            Assert.Equal(survival ? 2 : 1, Battle.Find("Award").Length);
+            string screen = Battle.Screen();
+            Assert.Contains("text: Ending: destruction", screen);
+            Assert.Equal(survival, screen.Contains("text: Ending: survival"));
+
+            string steam = Steam(() =>
+            {
+                Battle.FlyTo(0f, survival ? 85f : 0f);
+                Battle.Run("press Pickup");
+                for (int i = 0; i < 40 && !level.gameCompleteMenu.isActiveAndEnabled; i++)
+                {
+                    Battle.SkipDialogs();
+                    Battle.Run("wait 0.5");
+                }
+            });
+
+            Assert.Equal($"Steam: achievement {achievement} set", steam);
+            Assert.Equal(0f, Time.timeScale);
+            screen = Battle.Screen();
+            Assert.Contains("text: " + text, screen);
+            Assert.Contains("item Backtotitle (selected)", screen);
+            Assert.Contains(Battle.Session.leaderboard.records, r => r.score == Battle.Session.currentScore);
+            Assert.False(Battle.Session.gameInProgress);
+            Battle.Run("press Attack");
+            Battle.Run("wait 0.1");
+            Assert.Equal("TitleScreen", SceneManager.GetActiveScene().name);
+        }
     }
 }
