@@ -105,14 +105,19 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>Start for each behaviour not started yet, those that a Start creates included, as Unity runs them.</summary>
         static void RunStarts()
         {
-            foreach (MonoBehaviour mb in LiveBehaviours())
-                if (!mb.started && mb.isActiveAndEnabled)
-                {
-                    mb.started = true;
-                    Send(mb, "Start");
-                }
+            for (bool any = true; any; )
+            {
+                any = false;
+                foreach (MonoBehaviour mb in LiveBehaviours())
+                    if (!mb.started && mb.isActiveAndEnabled)
+                    {
+                        mb.started = any = true;
+                        Send(mb, "Start");
+                    }
+            }
         }
 
         static void Broadcast(string message)
