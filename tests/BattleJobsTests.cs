@@ -98,8 +98,9 @@ namespace Game.Tests
             GenericLevelManager level = Battle.Manager.activeLevel;
             level.wavesLeft = 1;                                    // the waves flown: the next one is the boss
 
-            Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Turret");
+            string printed = SpaceLevel2Tests.Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Turret"));
             Assert.True(level.spawnedBossReference == null);
+            Assert.Contains("Steam: achievement achievement_boss_1_dead set", printed);
             Assert.Equal(6, Battle.Find("Award").Length);
             GameObject award = Battle.Find("Award")[0];
             PickupDescriptor.PICKUP_TYPE perk = award.GetComponent<BonusPickup>().activePickup.type;

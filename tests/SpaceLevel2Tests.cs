@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The second level and its boss, played through the host's builders and typed commands.</summary>
+    public class SpaceLevel2Tests
+    {
+        /// <summary>What the program prints while the action runs: the Steam stand-in's lines, the store page.</summary>
+        internal static string Printed(Action action)
+        {
+            TextWriter before = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { action(); }
+            finally { Console.SetOut(before); }
+            return output.ToString();
+        }
+
+        static SpaceLevel2Manager Level => Assert.IsType<SpaceLevel2Manager>(Battle.Manager.activeLevel);
+
+        /// <summary>A run saved on the second level, started as Continue starts it, with its opening talk played out.</summary>
+        static SpaceLevel2Manager StartOnTheSecondLevel()
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, prepare: s => s.levelNum = 1);
+            Battle.Run("wait 1");
+            Battle.SkipDialogs();
+            return Level;
+        }
+
+        /// <summary>The waves flown: the next one brings the hunter, whose spawn the test waits for.</summary>
+        static HunterBoss CallTheHunter(SpaceLevel2Manager level)
+        {
+            level.wavesLeft = 1;
+            Battle.Hunt(60f, () => level.spawnedBossReference != null);
+            return level.spawnedBossReference.GetComponent<HunterBoss>();
+        }
+
+        [Fact]
+        public void TheFirstLevelsEndLoadsTheSecondWhichRunsItsWavesRescuesTheSnakeAndWarnsOfTheHunter()
+        {
+            Program.Restart(fresh: true);
+            Session.getInstance().settings.playTutorial = false;
+            Host.Launcher.Start();
+            UnityEngine.Random.InitState(1);
+            foreach (string step in new[] { "press Attack", "wait 0.2", "press Attack", "wait 0.2", "press Attack", "wait 0.5", "press Attack" })
+                Battle.Run(step);                                  // one player, easy, the first ship; the intro skipped
+            GenericLevelManager first = Battle.Manager.activeLevel;
+            Assert.IsType<SpaceLevel1Manager>(first);
+            Battle.SkipDialogs();
+            first.wavesLeft = 1;
+            Battle.Hunt(60f, () => first.spawnedBossReference != null);
+            Damageable tortoise = first.spawnedBossReference.GetComponent<Damageable>();
+            tortoise.TakeDamage(tortoise.maxhp);                   // the first boss shot down at once
+            Battle.Run("wait 3");
+            Battle.FlyTo(-160f, -75f);                             // the first award
+            Battle.Run("press Pickup");
+            Battle.Run("wait 2.5");
+
+            Assert.Equal(1, Battle.Session.levelNum);
+            SpaceLevel2Manager level = Level;
+            Assert.Contains("text: Objective: keep going.", Battle.Screen());
+            Battle.SkipDialogs();
+            level.wavesLeft = level.levelWaveAmount / 2 + 1;       // the first waves flown: the next one is the middle
+            Battle.Hunt(60f, () => Battle.Find("Transport").Length > 0);
+            Assert.Contains("text: Fire everything!", Battle.Screen());
+            Battle.Hunt(60f, () => Battle.Find("Rescue_snake").Length > 0, "Transport");
+            Battle.Run("wait 3");                                  // the pickup comes to the middle
+            Battle.FlyTo(0f, 0f);
+            Battle.Run("press Pickup");
+            Assert.True(Battle.Session.isAllyUnlocked(AllyDescriptor.AType.GENTLEMAN_SNAKE));
+            Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
+            Assert.Contains("text: Much obliged for the rescue.", Battle.Screen());
+
+            Battle.SkipDialogs();
+            level.wavesLeft = 1;                                   // the last waves flown
+            Battle.Hunt(60f, () => level.bossSpawned);
+            string screen = Battle.Screen();
+            Assert.Contains("text: WARNING", screen);
+            Assert.Contains("text: Warning: boss approaching!", screen);
+            Assert.All(level.coverBoxes, box => Assert.True(box.activeSelf));
+        }
+
+        [Fact]
+        public void TheLevelsRaysAimAtTheShipAndBurnItWhereTheAimEnded()
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, prepare: s => s.levelNum = 1);
+            SpaceLevel2Manager level = Level;
+            level.enabled = false;                                 // no waves: the rays alone, as in the second half
+            Damageable ship = Battle.Ship.GetComponent<Damageable>();
+            level.StartCoroutine(level.FireLasers(level.rayAimSecondHalf, level.rayFiringTimeSecondHalf, true));
+
+            Battle.Run("wait 2.3");
+            Assert.All(level.aimingLaserRays, ray => Assert.InRange(ray.transform.position.y, -2f, 2f));
+            float hp = ship.getHp();
+            Battle.Run("wait 2.7");
+
+            Assert.All(level.possibleLaserRays, ray => Assert.InRange(ray.transform.position.y, -2f, 2f));
+            Assert.InRange(hp - ship.getHp(), 3.5f, 4.5f);         // both rays, 1 hp a second each, for 2 seconds
+            Assert.All(level.possibleLaserRays.Concat(level.aimingLaserRays), ray => Assert.False(ray.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void TheHuntersRayStopsAtCoverAndItsDeathSetsTheAchievementHidesTheCoverAndLeavesTheAwards()
+        {
+            SpaceLevel2Manager level = StartOnTheSecondLevel();
+            HunterBoss hunter = CallTheHunter(level);
+            Battle.FlyTo(-200f, 0f);                               // behind the middle box
+            Battle.Run("wait 4");
+            Assert.Contains("text: The hunter is here.", Battle.Screen());
+            for (int i = 0; i < 300 && !hunter.possibleLaserRays[0].turnedOn; i++) Battle.Frames(1);
+            Battle.Run("wait 1.5");                                // turned to face the ship
+            Assert.InRange(hunter.possibleLaserRays[0].laserEnd.transform.position.x, -110f, -90f);
+
+            string printed = Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Hunter"));
+
+            Assert.Contains("Steam: achievement achievement_boss_2_dead set", printed);
+            Assert.True(hunter == null);
+            Assert.Equal(6, Battle.Find("Award").Length);
+            Assert.All(level.coverBoxes, box => Assert.False(box.activeSelf));
+        }
+    }
+}
