@@ -7,7 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The second level and its boss, played through the host's builders and typed commands.</summary>
+    /// <summary>The second level, its boss, the thank-you scene past the demo's levels and a run continued after a
+    /// new start of the program, played through the host's builders and typed commands.</summary>
     public class SpaceLevel2Tests
     {
         /// <summary>What the program prints while the action runs: the Steam stand-in's lines, the store page.</summary>
@@ -122,6 +123,81 @@ namespace Game.Tests
             Assert.True(hunter == null);
             Assert.Equal(6, Battle.Find("Award").Length);
             Assert.All(level.coverBoxes, box => Assert.False(box.activeSelf));
+        }
+
+        [Fact]
+        public void TheLevelsEndSavesTheRunAndShowsTheThankYouSceneAsTheNextLevelIsPastTheDemo()
+        {
+            SpaceLevel2Manager level = StartOnTheSecondLevel();
+            Damageable hunter = CallTheHunter(level).GetComponent<Damageable>();
+            hunter.TakeDamage(hunter.maxhp);
+            Battle.Run("wait 3");
+            Battle.FlyTo(-160f, -75f);
+            Battle.Run("press Pickup");
+            PickupDescriptor.PICKUP_TYPE perk = Battle.Session.players[0].selectedPickups.Single();
+            Battle.Run("wait 2.5");
+
+            string screen = Battle.Screen();
+            Assert.Contains("scene: ThankYouForPlayingDemoScene", screen);
+            Assert.Contains("text: Thank you for playing the demo of Rebel Story!", screen);
+            Assert.Contains("item BackToTitle (selected)", screen);
+            Assert.False(Battle.Session.gameInProgress);
+            Program.Restart(fresh: false);
+            Assert.Equal(2, Battle.Session.levelNum);
+            Assert.True(Battle.Session.gameInProgress);           // saved before the run was closed
+            Assert.Equal(new[] { perk }, Battle.Session.players[0].selectedPickups);
+        }
+
+        [Theory]
+        [InlineData(0, "scene: TitleScreen")]
+        [InlineData(1, "Opening https://store.steampowered.com/app/533050/Lazy_Galaxy_Rebel_Story")]
+        [InlineData(2, null)]
+        public void TheThankYouScreenGoesBackToTheTitleOpensTheStorePageOrQuitsSaving(int button, string shown)
+        {
+            Program.Restart(fresh: true);
+            Host.Launcher.Start();
+            SceneManager.LoadScene(Host.ThankYouScene.Name);
+            PlayerLoop.RunFrame();
+            for (int i = 0; i < button; i++) Battle.Run("axis \"Move Vertical\" -1 0.25");
+            bool running = true;
+
+            string printed = Printed(() => running = Host.Commands.Run("press Attack", TextWriter.Null));
+
+            if (shown != null) Assert.Contains(shown, printed + Battle.Screen());
+            Assert.Equal(button < 2, running);
+            Assert.Equal(button == 2, File.Exists(Session.GetFileSavePath()));
+        }
+
+        [Theory]
+        [InlineData(1, false, "scene: BattleScene", typeof(SpaceLevel2Manager))]
+        [InlineData(2, false, "scene: ThankYouForPlayingDemoScene", null)]
+        [InlineData(1, true, "scene: BattleScene", typeof(TutorialLevelmanager))]
+        public void ContinueAfterANewStartTakesTheSavedRunWhereTheCodeSendsIt(int levelNum, bool tutorial, string scene, Type level)
+        {
+            Program.Restart(fresh: true);
+            Session saved = Session.getInstance();
+            saved.PrepareForGame(1, 0, false, false);
+            saved.players[0].SelectShip(ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE);
+            saved.allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+            saved.players[0].SelectAlly(0, AllyDescriptor.AType.GENTLEMAN_SNAKE);
+            (saved.levelNum, saved.gameInProgress, saved.settings.playTutorial) = (levelNum, true, tutorial);
+            saved.Save();
+            Program.Restart(fresh: false);
+            Host.Launcher.Start();
+            Assert.Contains("item Continue (selected)", Battle.Screen());
+
+            string printed = Printed(() =>
+            {
+                Battle.Run("press Attack");
+                Battle.Run(tutorial ? "wait 8" : "wait 1");
+            });
+
+            Assert.Contains(scene, Battle.Screen());
+            Assert.DoesNotContain("Exception", printed);           // the ships and the snake, gone with the switch
+            if (level == null) return;
+            Assert.IsType(level, Battle.Manager.activeLevel);
+            Assert.Equal(ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE, Battle.Session.players[0].selectedShip);
+            Assert.Contains(Battle.Manager.allies[0], ally => ally.GetComponent<FollowerSnake>() != null);
         }
     }
 }
