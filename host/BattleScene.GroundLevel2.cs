@@ -171,9 +171,6 @@ namespace Host
                 missile.AddComponent<DamagingCollision>().damage = 2f;
                 manager.carrierMissilePrefab = missile;
             }
-            // the paths by index: 2 and 3 upper and lower for the platforms, 4 and 5 nearer the middle for the rows
-            if (manager.possiblePaths.Length < 6)
-                manager.possiblePaths = manager.possiblePaths.Concat(new[] { 0.7f, -0.7f, 0.3f, -0.3f }.Select((side, i) => Route("Path" + (i + 2), side))).ToArray();
         }
     }
 }

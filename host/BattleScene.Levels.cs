@@ -72,7 +72,9 @@ namespace Host
         {
             enemyBullet = Bullet("EnemyBullet", EnemyBullets, 1f, 6f, 6f);
             Enemies();
-            manager.possiblePaths = new[] { Route("UpperPath", 1f), Route("LowerPath", -1f) };
+            // by index: the upper and lower swings, the top and bottom rows, then the rows and crossings the later levels fly
+            manager.possiblePaths = new[] { Route("UpperPath", 1f), Route("LowerPath", -1f), Route("TopRowPath", 1.25f), Route("BottomRowPath", -1.25f) }
+                .Concat(RowPaths()).ToArray();
             Tutorial(tutorialText);
             manager.gameLevels = Enumerable.Range(0, 8).Select(i =>
             {
@@ -118,6 +120,25 @@ namespace Host
             }).ToArray();
             return path;
         }
+
+        /// <summary>A row along the top and one along the bottom, then two crossing the view.</summary>
+        static Path[] RowPaths() => new[]
+        {
+            ("UpperRowPath", new[] { (280f, 110f), (60f, 60f), (-120f, 110f), (-300f, 60f) }),
+            ("LowerRowPath", new[] { (280f, -110f), (60f, -60f), (-120f, -110f), (-300f, -60f) }),
+            ("DownCrossingPath", new[] { (300f, 150f), (100f, -40f), (-100f, -120f), (-300f, -60f) }),
+            ("UpCrossingPath", new[] { (300f, -150f), (100f, 40f), (-100f, 120f), (-300f, 60f) }),
+        }.Select(p =>
+        {
+            var path = New(p.Item1).AddComponent<Path>();
+            path.pathWaypoints = p.Item2.Select(xy =>
+            {
+                var point = New("Waypoint", path.transform).AddComponent<Waypoint>();
+                point.transform.position = new Vector3(xy.Item1, xy.Item2);
+                return point;
+            }).ToArray();
+            return path;
+        }).ToArray();
 
         static GameObject GunPlatform()
         {

@@ -31,7 +31,6 @@ namespace Host
 
         static void SkyLevel1Enemies()
         {
-            if (manager.possiblePaths.Length < 6) manager.possiblePaths = manager.possiblePaths.Concat(SkyLevel1Paths).ToArray();
             if (manager.gunPlatformPrefab == null)
             {
                 // placed by InitPlatform(from, to): the waypoint follower the moving kind flies with stays off
@@ -58,25 +57,6 @@ namespace Host
                 EnemyGun(manager.rhinoPrefab.transform, Pattern.Spread, 3, 15f, 2f);
             }
         }
-
-        /// <summary>Paths 2 to 5: a row along the top and one along the bottom, then two crossing the view.</summary>
-        static Path[] SkyLevel1Paths => new[]
-        {
-            ("UpperRowPath", new[] { (280f, 110f), (60f, 60f), (-120f, 110f), (-300f, 60f) }),
-            ("LowerRowPath", new[] { (280f, -110f), (60f, -60f), (-120f, -110f), (-300f, -60f) }),
-            ("DownCrossingPath", new[] { (300f, 150f), (100f, -40f), (-100f, -120f), (-300f, -60f) }),
-            ("UpCrossingPath", new[] { (300f, -150f), (100f, 40f), (-100f, 120f), (-300f, 60f) }),
-        }.Select(p =>
-        {
-            var path = New(p.Item1).AddComponent<Path>();
-            path.pathWaypoints = p.Item2.Select(xy =>
-            {
-                var point = New("Waypoint", path.transform).AddComponent<Waypoint>();
-                point.transform.position = new Vector3(xy.Item1, xy.Item2);
-                return point;
-            }).ToArray();
-            return path;
-        }).ToArray();
 
         // ---------- the weapon platform ----------
 

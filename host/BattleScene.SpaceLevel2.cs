@@ -81,8 +81,6 @@ namespace Host
         /// <summary>What the level asks MasterLevelManager for, set when no other level set it before.</summary>
         static void SpaceLevel2Shared()
         {
-            if (manager.possiblePaths.Length < 4)
-                manager.possiblePaths = manager.possiblePaths.Concat(new[] { Route("TopRowPath", 1.25f), Route("BottomRowPath", -1.25f) }).ToArray();
             if (manager.explosiveShipPrefab == null)
             {
                 // a ship that, shot down in view, leaves a ring of bullets with a gap towards the player
