@@ -23,6 +23,10 @@ namespace Host
         {
             var boss = Template("Spider", ShipsEnemy);
             Look(boss, 160f, 160f);
+            // the body's gauge, which the defeat menu reads on the boss; bullets pass through it
+            var gauge = boss.AddComponent<Damageable>();
+            (gauge.countsAsUnit, gauge.damagedMaterial) = (false, flash);
+            Box(boss, 160f, 160f).enabled = false;
             var s = boss.AddComponent<SpiderBoss>();
             Transform t = boss.transform;
             s.spiderEyes = New("Eyes", t);

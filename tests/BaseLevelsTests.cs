@@ -156,6 +156,23 @@ namespace Game.Tests
             Assert.InRange(spider.transform.position.x, -120f, 0f);
         }
 
+        [Fact]
+        public void ShipShotDownInTheSpiderFightShowsTheDefeatMenuWithTheBossReached()
+        {
+            var level = Assert.IsType<BaseLevel1Manager>(Behind(6));
+            level.wavesLeft = 0;
+            Boss<SpiderBoss>(level);
+            Damageable ship = Battle.Ship.GetComponent<Damageable>();
+
+            ship.TakeDamage(ship.maxhp);
+            Battle.Run("wait 4");
+
+            DefeatMenu defeat = level.eventManager.dMenu;
+            Assert.True(defeat.isActiveAndEnabled);
+            Assert.Equal(Color.white, defeat.bossPortrait.color);    // the boss was reached
+            Assert.Equal(level.spawnedBossReference.GetComponent<SpriteRenderer>().sprite, defeat.bossPortrait.sprite);
+        }
+
         static int TargetingFighters() => Battle.Units().Count(u => u.GetComponent<TargetingEnemy>() != null);
 
         [Fact]
