@@ -69,7 +69,6 @@ namespace UnityEngine
             ignored[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
         static List<Collider2D> LiveColliders() =>
             PlayerLoop.Objects().Where(go => go.activeInHierarchy)
