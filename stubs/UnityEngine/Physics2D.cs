@@ -69,7 +69,6 @@ namespace UnityEngine
             ignored[layer2, layer1] = ignore;
         }
 
-
         static List<Collider2D> LiveColliders() =>
             PlayerLoop.Objects().Where(go => go.activeInHierarchy)
                 .SelectMany(go => go.GetComponents<Collider2D>()).Where(c => c.enabled).ToList();
