@@ -15,7 +15,7 @@ namespace Host
         sealed class Level
         {
             public GameObject root;
-            /// <summary>The level's background, off until its manager starts; clouds drift in it.</summary>
+            /// <summary>The level's background, off until its manager starts; clouds drift in it over a tiled ground.</summary>
             public ParallaxBackground parallax;
             public LargeLevelParallaxHolder clouds;
         }
@@ -55,6 +55,10 @@ namespace Host
             var cloud = Template(name + "Cloud");
             Look(cloud, 60f, 30f);
             level.clouds.cloudPrefabs = new[] { cloud };
+            var ground = New("Ground", level.parallax.transform).AddComponent<TileBackgroundLayer>();
+            var tile = Template(name + "Tile");
+            Look(tile, 200f, 60f);
+            ground.tileEntities = new[] { new TileBackgroundEntityConfig(tile, -170f, new Vector2(100f, 30f)) };
             return level;
         }
 

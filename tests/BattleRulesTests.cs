@@ -125,10 +125,13 @@ namespace Game.Tests
             Battle.Run("press Attack");
             var level = (SpaceLevel1Manager)Battle.Manager.activeLevel;
             Transform nebula = level.mainSpaceBackground.transform, cloud = level.parallaxHolder.GetComponentInChildren<SpriteRenderer>().transform;
-            Vector3 n0 = nebula.position, c0 = cloud.position;
+            TileBackgroundLayer ground = level.activeParallax.GetComponentInChildren<TileBackgroundLayer>();
+            Transform tile = ground.tiles[0].transform;
+            Vector3 n0 = nebula.position, c0 = cloud.position, t0 = tile.position;
 
             Battle.Frames(1);
             Assert.Equal(n0.x - 2f / 60f, nebula.position.x, 3);
+            Assert.Equal(t0.x + ground.speed / 60f, tile.position.x, 3);
             Assert.Equal(c0.x + level.parallaxHolder.cloudSpeed / 60f, cloud.position.x, 3);
             Battle.Frames(1);
             Assert.Equal(c0.x + 2f * level.parallaxHolder.cloudSpeed / 60f, cloud.position.x, 3);
