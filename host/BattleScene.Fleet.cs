@@ -5,8 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static Host.Parts;
 using static WeaponDescriptor.WEAPON_TYPE;
+using static Host.Parts;
 
 namespace Host
 {
