@@ -30,15 +30,8 @@ namespace Game.Tests
         }
 
         /// <summary>The lines the Steam stand-in printed while playing.</summary>
-        static string Steam(Action play)
-        {
-            TextWriter console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try { play(); }
-            finally { Console.SetOut(console); }
-            return string.Join("\n", output.ToString().Split('\n').Where(l => l.StartsWith("Steam:")).Select(l => l.TrimEnd()));
-        }
+        static string Steam(Action play) =>
+            string.Join("\n", Battle.Printed(play).Split('\n').Where(l => l.StartsWith("Steam:")).Select(l => l.TrimEnd()));
 
         /// <summary>The boss of the level once it is on its way in.</summary>
         static T Boss<T>(GenericLevelManager level) where T : Component

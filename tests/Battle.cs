@@ -39,6 +39,17 @@ namespace Game.Tests
 
         public static void Run(string command) => Host.Commands.Run(command, TextWriter.Null);
 
+        /// <summary>What the program prints while the action runs: the Steam stand-in's lines, the store page.</summary>
+        public static string Printed(Action action)
+        {
+            TextWriter before = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { action(); }
+            finally { Console.SetOut(before); }
+            return output.ToString();
+        }
+
         public static void Frames(int n)
         {
             for (int i = 0; i < n; i++) PlayerLoop.RunFrame();

@@ -100,7 +100,7 @@ namespace Game.Tests
             GenericLevelManager level = Battle.Manager.activeLevel;
             level.wavesLeft = 1;                                    // the waves flown: the next one is the boss
 
-            string printed = SpaceLevel2Tests.Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Turret"));
+            string printed = Battle.Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Turret"));
             Assert.True(level.spawnedBossReference == null);
             Assert.Contains("Steam: achievement achievement_boss_1_dead set", printed);
             Assert.Equal(6, Battle.Find("Award").Length);

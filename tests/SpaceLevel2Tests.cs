@@ -11,17 +11,6 @@ namespace Game.Tests
     /// new start of the program, played through the host's builders and typed commands.</summary>
     public class SpaceLevel2Tests
     {
-        /// <summary>What the program prints while the action runs: the Steam stand-in's lines, the store page.</summary>
-        internal static string Printed(Action action)
-        {
-            TextWriter before = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try { action(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         static SpaceLevel2Manager Level => Assert.IsType<SpaceLevel2Manager>(Battle.Manager.activeLevel);
 
         /// <summary>A run saved on the second level, started as Continue starts it, with its opening talk played out.</summary>
@@ -117,7 +106,7 @@ namespace Game.Tests
             Battle.Run("wait 1.5");                                // turned to face the ship
             Assert.InRange(hunter.possibleLaserRays[0].laserEnd.transform.position.x, -110f, -90f);
 
-            string printed = Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Hunter"));
+            string printed = Battle.Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Hunter"));
 
             Assert.Contains("Steam: achievement achievement_boss_2_dead set", printed);
             Assert.True(hunter == null);
@@ -161,7 +150,7 @@ namespace Game.Tests
             for (int i = 0; i < button; i++) Battle.Run("axis \"Move Vertical\" -1 0.25");
             bool running = true;
 
-            string printed = Printed(() => running = Host.Commands.Run("press Attack", TextWriter.Null));
+            string printed = Battle.Printed(() => running = Host.Commands.Run("press Attack", TextWriter.Null));
 
             if (shown != null) Assert.Contains(shown, printed + Battle.Screen());
             Assert.Equal(button < 2, running);
@@ -186,7 +175,7 @@ namespace Game.Tests
             Host.Launcher.Start();
             Assert.Contains("item Continue (selected)", Battle.Screen());
 
-            string printed = Printed(() =>
+            string printed = Battle.Printed(() =>
             {
                 Battle.Run("press Attack");
                 Battle.Run(tutorial ? "wait 8" : "wait 1");
