@@ -55,6 +55,15 @@ namespace Game.Tests
             for (int i = 0; i < n; i++) PlayerLoop.RunFrame();
         }
 
+        /// <summary>The rescue pickup a transport dropped, taken as a player would: it drifts to the middle of the
+        /// view, the ship flies there and presses Pickup.</summary>
+        public static void TakeRescue()
+        {
+            Run("wait 3");
+            FlyTo(0f, 0f);
+            Run("press Pickup");
+        }
+
         public static string Screen()
         {
             var output = new StringWriter();

@@ -56,9 +56,7 @@ namespace Game.Tests
             Battle.Hunt(60f, () => Battle.Find("Rescue_priest").Length > 0, "Transport");
             Assert.Equal(level.levelWaveAmount / 2, level.wavesLeft);
             Assert.False(level.parallaxHolder.cloudsEnabled);       // the sky clears for the rescue
-            Battle.Run("wait 3");                                  // the pickup comes to the middle
-            Battle.FlyTo(0f, 0f);
-            Battle.Run("press Pickup");
+            Battle.TakeRescue();
             Assert.True(Battle.Session.isAllyUnlocked(AllyDescriptor.AType.ALLIGATOR_PRIEST));
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
             Assert.Contains("text: You rescued me.", Battle.Screen());

@@ -53,9 +53,7 @@ namespace Game.Tests
 
             Battle.Hunt(60f, () => Battle.Find("Rescue_").Length > 0, "Transport");
             Assert.Equal(level.levelWaveAmount / 2, level.wavesLeft);
-            Battle.Run("wait 3");                                   // the pickup comes to the middle
-            Battle.FlyTo(0f, 0f);
-            Battle.Run("press Pickup");
+            Battle.TakeRescue();
             Assert.True(Battle.Session.isAllyUnlocked(ally));
             Battle.FlyTo(-200f, 0f);                                // back to face what comes
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);

@@ -59,9 +59,7 @@ namespace Game.Tests
             Battle.Hunt(60f, () => Battle.Find("Transport").Length > 0);
             Assert.Contains("text: Fire everything!", Battle.Screen());
             Battle.Hunt(60f, () => Battle.Find("Rescue_snake").Length > 0, "Transport");
-            Battle.Run("wait 3");                                  // the pickup comes to the middle
-            Battle.FlyTo(0f, 0f);
-            Battle.Run("press Pickup");
+            Battle.TakeRescue();
             Assert.True(Battle.Session.isAllyUnlocked(AllyDescriptor.AType.GENTLEMAN_SNAKE));
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
             Assert.Contains("text: Much obliged for the rescue.", Battle.Screen());
