@@ -1,5 +1,5 @@
-// The pieces every scene builder makes: UI nodes, labels, buttons and menus wired to their handlers, blank clips and
-// the music player.
+// The pieces every scene builder makes: UI nodes, labels, buttons, toggles, sliders and menus wired to their handlers,
+// the settings panel, blank clips and the music player.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -73,6 +73,80 @@ namespace Host
             menu.onBackButton = new UnityEvent();
             if (back != null) menu.onBackButton.AddListener(back);
             return menu;
+        }
+
+        public static T Hidden<T>(T c) where T : Component
+        {
+            c.gameObject.SetActive(false);
+            return c;
+        }
+
+        public static Toggle Toggle(string name, bool isOn, UnityAction<bool> changed)
+        {
+            Toggle toggle = Ui<Toggle>(name, null);
+            toggle.isOn = isOn;
+            toggle.onValueChanged.AddListener(changed);
+            return toggle;
+        }
+
+        public static Slider Slider(string name, float max, bool wholeNumbers, UnityAction changed)
+        {
+            Slider slider = Ui<Slider>(name, null);
+            slider.maxValue = max;
+            slider.wholeNumbers = wholeNumbers;
+            slider.onValueChanged.AddListener(value => changed());
+            return slider;
+        }
+
+        /// <summary>The settings panel: a main menu of sub-panels, each a gamepad menu of toggles and sliders.
+        /// The toggles whose handlers take no value start from the saved settings.</summary>
+        public static SettingsPanel SettingsMenu(Transform parent, Settings saved)
+        {
+            var panel = Ui<SettingsPanel>("SettingsPanel", parent);
+            Transform t = panel.transform;
+            UnityAction back = panel.GoBackToMainSettingScreen;
+            panel.settingsTitle = Label("SettingsTitle", t, "Settings");
+            panel.mainSettingsPanel = Menu("MainSettings", t, panel.Close,
+                Button("Sound", panel.ShowSoundSettings), Button("Graphics", panel.ShowGraphicSettings),
+                Button("Gameplay", panel.ShowGameplaySettings), Button("Controls", panel.ShowGamepadSettings),
+                Button("English", () => panel.ChangeLanguage("en")), Button("Russian", () => panel.ChangeLanguage("ru")),
+                Button("Reset", panel.ConfirmFullDataReset), Button("Close", panel.Close));
+            panel.mainSettingsContainer = panel.mainSettingsPanel.gameObject;
+
+            panel.soundSlider = Slider("SoundVolume", 1f, false, panel.ChangeSoundVolume);
+            panel.musicSlider = Slider("MusicVolume", 1f, false, panel.ChangeMusicVolume);
+            panel.soundSettingsPanel = Hidden(Menu("SoundSettings", t, back,
+                Toggle("Sound", saved.soundOn, on => panel.ToggleSound()), panel.soundSlider,
+                Toggle("Music", saved.musicOn, on => panel.ToggleMusic()), panel.musicSlider, Button("Back", back)));
+
+            panel.resolutionSlider = Slider("Resolution", 1f, true, panel.ChangeResolution);
+            panel.resolutionButton = Button("ApplyResolution", panel.ApplyResolution);
+            panel.graphicSettingsPanel = Hidden(Menu("GraphicSettings", t, back, panel.resolutionSlider, panel.resolutionButton,
+                Toggle("Fullscreen", saved.isFullscreen, on => panel.ToggleFullscreen()), Button("Back", back)));
+            panel.selectedResolutionText = Label("ResolutionText", panel.graphicSettingsPanel.transform);
+            panel.fullscreenText = Label("FullscreenText", panel.graphicSettingsPanel.transform);
+
+            panel.screenShakeSlider = Slider("ScreenShake", 1f, false, panel.ChangeScreenShakeAmount);
+            panel.dialogDurationSlider = Slider("DialogTime", 2f, true, panel.ChangeDialogTime);
+            panel.toggleTutorial = Toggle("Tutorial", false, panel.enableTutorial);
+            panel.toggleDeathAnim = Toggle("SkipDeathAnimation", false, panel.enableDeathAnim);
+            panel.toggleConversations = Toggle("SkipConversations", false, panel.enablePlotConversations);
+            panel.gameplaySettingsPanel = Hidden(Menu("GameplaySettings", t, back, panel.screenShakeSlider, panel.dialogDurationSlider,
+                panel.toggleTutorial, panel.toggleDeathAnim, panel.toggleConversations, Button("Back", back)));
+            panel.screenshakeText = Label("ScreenShakeText", panel.gameplaySettingsPanel.transform);
+            panel.dialogDurationText = Label("DialogTimeText", panel.gameplaySettingsPanel.transform);
+
+            panel.p1Acceleration = Toggle("P1Acceleration", false, panel.toggleP1Acceleration);
+            panel.p1GamepadStickLimit = Toggle("P1StickLimit", false, panel.toggleP1GamepadLimit);
+            panel.vibration1Slider = Slider("P1Vibration", 1f, false, panel.ChangeP1VibrationAmount);
+            panel.p2Acceleration = Toggle("P2Acceleration", false, panel.toggleP2Acceleration);
+            panel.p2GamepadStickLimit = Toggle("P2StickLimit", false, panel.toggleP2GamepadLimit);
+            panel.vibration2Slider = Slider("P2Vibration", 1f, false, panel.ChangeP2VibrationAmount);
+            panel.gamepadSettingsPanel = Hidden(Menu("ControlSettings", t, back, panel.p1Acceleration, panel.p1GamepadStickLimit,
+                panel.vibration1Slider, panel.p2Acceleration, panel.p2GamepadStickLimit, panel.vibration2Slider, Button("Back", back)));
+            panel.vibration1Text = Label("P1VibrationText", panel.gamepadSettingsPanel.transform);
+            panel.vibration2Text = Label("P2VibrationText", panel.gamepadSettingsPanel.transform);
+            return panel;
         }
     }
 }

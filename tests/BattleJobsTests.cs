@@ -397,7 +397,7 @@ namespace Game.Tests
 
             Battle.Run("press Pause");
             Battle.Run("wait 0.1");
-            Battle.Run("axis \"Move Vertical\" -1 0.1");
+            Battle.Run("axis \"Move Vertical\" 1 0.1");              // up to Quit, the last
             Battle.Run("press Attack");
             Battle.Run("wait 0.1");
             Assert.Contains("text: Quit to the main menu?", Battle.Screen());
@@ -414,6 +414,36 @@ namespace Game.Tests
 
             Assert.Equal("TitleScreen", SceneManager.GetActiveScene().name);
             Assert.True(System.IO.File.Exists(Session.GetFileSavePath()));
+        }
+
+        [Fact]
+        public void SettingsFromThePauseMenuAreSavedOnCloseAndThePauseMenuComesBack()
+        {
+            Battle.Start(tutorial: true);
+            Battle.Run("press Pause");
+            Battle.Run("wait 0.1");
+            Battle.Run("axis \"Move Vertical\" -1 0.1");
+            Battle.Run("press Attack");                               // Settings
+            Battle.Run("wait 0.1");
+            string screen = Battle.Screen();
+            Assert.DoesNotContain("text: PAUSE", screen);
+            Assert.Contains("item Sound (selected)", screen);
+
+            foreach (string step in new[] { "press Attack", "axis \"Move Vertical\" -1 0.25", "axis \"Move Vertical\" -1 0.25", "press Attack", "press Special", "axis \"Move Vertical\" 1 0.1", "press Attack" })
+            {
+                Battle.Run(step);                                     // Sound, down to Music, off, back, up to Close
+                Battle.Run("wait 0.1");
+            }
+            screen = Battle.Screen();
+            Assert.Contains("text: PAUSE", screen);
+            Assert.Contains("item Settings (selected)", screen);
+            Battle.Run("axis \"Move Vertical\" 1 0.1");
+            Battle.Run("press Attack");                               // Resume
+            Battle.Run("wait 0.1");
+            Assert.Equal(1f, Time.timeScale);
+
+            Program.Restart(fresh: false);
+            Assert.False(Session.getInstance().settings.musicOn);
         }
     }
 }
