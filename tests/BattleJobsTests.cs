@@ -14,6 +14,7 @@ namespace Game.Tests
             Battle.Start(tutorial: true);
             Battle.SkipDialogs();
             Assert.Contains("text: Move with WASD/Arrow keys", Battle.Screen());
+            Battle.Run("press Special");                        // early: the special lesson still waits for its own
 
             Battle.Run("axis \"Move Horizontal\" 1 1.5");       // three coins in a row
             Battle.SkipDialogs();
@@ -26,6 +27,7 @@ namespace Game.Tests
             Battle.Run("press \"Formation Change\"");
             Battle.Run("wait 0.3");
             Battle.SkipDialogs();
+            Assert.Matches("text: Press .* to use your special", Battle.Screen());
             Battle.Run("press Special");
             Battle.Run("wait 0.1");
             Battle.SkipDialogs();

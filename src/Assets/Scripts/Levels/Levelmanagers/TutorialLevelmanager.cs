@@ -96,6 +96,8 @@ public class TutorialLevelmanager : GenericLevelManager {
                 }
                 break;
             case TUTORIAL_STEP.SPECIAL:
+                masterLevelManager.resetSpecialIndicator();
+
                 eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
                     new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_special", DialogBox.ActiveBgType.None) },
                     false, new ConversationManager.PostConvoCallback(() => {
