@@ -208,14 +208,22 @@ namespace Game.Tests
             Assert.Equal(SHIP.BASIC_ALTERNATIVE, session.players[0].selectedShip);
         }
 
-        [Fact]
-        public void TheLeaderboardShowsTenRowsAndBackReturns()
+        [Theory]
+        [InlineData("en", "Basic Ship")]
+        [InlineData("ru", "Базовый корабль")]
+        public void TheLeaderboardShowsTenRowsWithTheShipsTranslatedNameAndBackReturns(string language, string ship)
         {
-            Start(s => s.leaderboard.Add("ACE", 5500));
+            Start(s =>
+            {
+                s.players[0].SelectShip(SHIP.BASIC);
+                s.currentScore = 5500;
+                s.WriteDownScore();                                 // as the defeat menu writes it
+                TranslationHandler.getInstance().SetLanguage(language);
+            });
 
             string screen = Play("down*2; attack");
-            Assert.Equal(10, Regex.Matches(screen, "text: (AAA|ACE)\n").Count);
-            Assert.Contains("text: ACE\ntext: 5500\n", screen);
+            Assert.Equal(9, Regex.Matches(screen, "text: AAA\n").Count);
+            Assert.Contains($"text: <color=#2AC0D7>{ship}</color>\ntext: 5500\n", screen);
 
             Assert.Contains("item Leaderboards (selected)", Play("back"));
         }

@@ -152,7 +152,7 @@ public class TitleScreenMenu : MonoBehaviour
                 GameObject go = GameObject.Instantiate(lbTextPrefab, leaderboardMenu.transform);
                 Text goText = go.GetComponent<Text>();
                 goText.rectTransform.anchoredPosition = new Vector3(goText.rectTransform.anchoredPosition.x, -220 - i * (goText.rectTransform.sizeDelta.y + 10));
-                goText.text = session.leaderboard.records[i].description;
+                goText.text = TranslationHandler.TranslateRichText(session.leaderboard.records[i].description);
                 goText.transform.Find("ScoreValue").GetComponent<Text>().text = session.leaderboard.records[i].score.ToString();
             }
             leaderboardPopulated = true;
