@@ -7,7 +7,7 @@ namespace Game.Tests
 {
     public class LanguageTests
     {
-        /// <summary>The English file's keys, those the code builds from its descriptors, and the lines of every plot conversation.</summary>
+        /// <summary>The English file's keys, those the code builds from its descriptors, and the speakers of every plot conversation.</summary>
         static IEnumerable<string> KeysInUse()
         {
             string english = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "languages", "en.xml");
@@ -24,10 +24,7 @@ namespace Game.Tests
                 for (var b = a + 1; b <= AllyDescriptor.AType.UNKILLABLE_GIRL; b++)
                     for (int stage = 0; stage < conversations.getMaxConversationLevel(a, b); stage++)
                         foreach (ConversationManager.ConversationLine line in conversations.getCharProgressionConversation(a, b, stage).lines)
-                        {
-                            yield return line.language_key;
                             yield return AllyDescriptor.getNameFromPortrait(line.portrait_name);
-                        }
         }
 
         [Theory]
@@ -42,6 +39,16 @@ namespace Game.Tests
 
             Assert.Empty(missing);
             Assert.Equal("no_such_key", TranslationHandler.Translate("no_such_key"));
+        }
+
+        [Fact]
+        public void TheConversationFilesHoldTheSameTalksEachInItsOwnLanguage()
+        {
+            XElement[][] phrases = new[] { "en", "ru" }.Select(language => XDocument.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory,
+                "Resources", "languages", "conversations_" + language + ".xml")).Descendants("phrase").ToArray()).ToArray();
+
+            Assert.Equal(phrases[0].Select(p => p.Attribute("portrait").Value), phrases[1].Select(p => p.Attribute("portrait").Value));
+            Assert.All(phrases[0].Zip(phrases[1]), pair => Assert.NotEqual(pair.First.Value, pair.Second.Value));
         }
 
         [Fact]

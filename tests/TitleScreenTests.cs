@@ -299,11 +299,13 @@ namespace Game.Tests
 
             Assert.Contains("text: Choose an ally to see the recordings.", Play("attack*3; down*3; attack"));
             string screen = Play("right; attack");
-            Assert.Contains("Robo:conv_robo_priest_1_1", screen);
+            Assert.Contains("Robo:Good to have you with us.", screen);
             Assert.Contains("item Relation1 (selected)", screen);
             Assert.Contains("No conversations yet. Talk more.", Play("right"));
 
             Assert.Contains("text: Choose your first ally", Play("back; back"));
+            TranslationHandler.getInstance().SetLanguage("ru");
+            Assert.Contains("Робо:Хорошо, что ты с нами.", Play("down*3; attack; right; attack"));
         }
 
         [Fact]
