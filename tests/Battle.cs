@@ -1,8 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit.Sdk;
 
 namespace Game.Tests
 {
@@ -40,14 +44,40 @@ namespace Game.Tests
         public static void Run(string command) => Host.Commands.Run(command, TextWriter.Null);
 
         /// <summary>What the program prints while the action runs: the Steam stand-in's lines, the store page.</summary>
-        public static string Printed(Action action)
+        public static string Printed(Action action) => Printed(output => action());
+
+        /// <summary>The same, with what is printed so far handed to the action.</summary>
+        public static string Printed(Action<StringWriter> action)
         {
-            TextWriter before = Console.Out;
+            TextWriter before = console.output;
             var output = new StringWriter();
-            Console.SetOut(output);
-            try { action(); }
-            finally { Console.SetOut(before); }
+            console.output = output;
+            try { action(output); }
+            finally { console.output = before; }
             return output.ToString();
+        }
+
+        static readonly Watch console = new Watch { output = Console.Out };
+
+        /// <summary>Every test runs with the console watched.</summary>
+        [ModuleInitializer]
+        internal static void WatchConsole() => Console.SetOut(console);
+
+        /// <summary>The console, passing on what the program prints. The engine stand-in, as Unity does, logs an
+        /// exception thrown in a frame (its type, message and place) and goes on: that line fails the test there.</summary>
+        sealed class Watch : TextWriter
+        {
+            public TextWriter output;
+
+            public override Encoding Encoding => output.Encoding;
+
+            public override void Write(char value) => output.Write(value);
+
+            public override void WriteLine(string value)
+            {
+                output.WriteLine(value);
+                if (Regex.IsMatch(value ?? "", @"^\w+Exception: ")) throw new XunitException("The game logged an exception: " + value);
+            }
         }
 
         public static void Frames(int n)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -63,17 +62,13 @@ namespace Game.Tests
             Battle.Hunt(60f, () => level.bossSpawned);
             Assert.Contains("text: WARNING", Battle.Screen());
             Assert.Equal(0, level.wavesLeft);
-            var log = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(log);
-            try
+            string printed = Battle.Printed(log =>
             {
                 Battle.Run("wait 6");                               // it comes in and speaks
                 Battle.SkipDialogs();
                 Battle.Hunt(90f, () => log.ToString().Contains(achievement), boss);
-            }
-            finally { Console.SetOut(console); }
-            Assert.Contains($"Steam: achievement {achievement} set", log.ToString());
+            });
+            Assert.Contains($"Steam: achievement {achievement} set", printed);
         }
 
         [Fact]
