@@ -13,7 +13,7 @@ namespace Host
         {
             GroundLevel2SharedEnemies();
             var l = level.root.AddComponent<BaseLevel1Manager>();
-            (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (3, 3f, 4f, 2f);
+            (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (5, 3f, 4f, 2f);   // the owl's transport (wave 3) apart from the middle (wave 2)
             l.bgColor = new Color(0.15f, 0.15f, 0.2f);
             level.clouds.largePrefabs = Array.Empty<GameObject>();
             l.bossPrefab = BaseLevel1Spider(manager.targetingEnemyPrefab);
@@ -25,7 +25,7 @@ namespace Host
             Look(boss, 160f, 160f);
             // the body's gauge, which the defeat menu reads on the boss; bullets pass through it
             var gauge = boss.AddComponent<Damageable>();
-            (gauge.countsAsUnit, gauge.damagedMaterial) = (false, flash);
+            (gauge.maxhp, gauge.countsAsUnit, gauge.damagedMaterial) = (20f, false, flash);
             Box(boss, 160f, 160f).enabled = false;
             var s = boss.AddComponent<SpiderBoss>();
             Transform t = boss.transform;

@@ -15,7 +15,7 @@ namespace Host
             GroundLevel2SharedEnemies();
             if (manager.shootingBarricadePrefab == null) manager.shootingBarricadePrefab = BaseLevel2Barricade();
             var l = level.root.AddComponent<BaseLevel2Manager>();
-            (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (3, 3f, 4f, 2f);
+            (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (5, 3f, 4f, 2f);   // the owl's transport (wave 3) apart from the middle (wave 2)
             l.bgColor = new Color(0.2f, 0.1f, 0.1f);
             level.clouds.largePrefabs = Array.Empty<GameObject>();
             (l.rocketsInbound, l.badEndingTune, l.rammingCharge) = (Clip("rocketsInbound"), Clip("badEndingTune"), Clip("rammingCharge"));

@@ -1,9 +1,7 @@
-// gameLevels[5], the second ground level: GroundLevel2Manager with its flying crates and rotating turrets, and
-// ShieldedBoss. Also the enemies the later levels name that MasterLevelManager does not hold yet (stopping and
-// targeting fighters, tortoise, hunter and carrier ships, the base's mines and missiles, the paths past the first
-// two): each shared field is set here only while no other level has set it.
+// gameLevels[5], the second ground level: GroundLevel2Manager with its flying crates and the rotating turrets it
+// spawns, and ShieldedBoss. Also what the base levels after it share: the base's mines (MasterLevelManager.spaceBaseMine),
+// set by the first level to call for them, the strong ships that hold back the next wave, and the enemies' lasers.
 using System;
-using System.Linq;
 using UnityEngine;
 using static Host.Parts;
 
@@ -14,9 +12,8 @@ namespace Host
         static partial void GroundLevel2(Level level)
         {
             GroundLevel2SharedEnemies();
-            if (manager.rotatingTurretPrefab == null) manager.rotatingTurretPrefab = GroundLevel2RotatingTurret();
             var l = level.root.AddComponent<GroundLevel2Manager>();
-            (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (3, 3f, 4f, 2f);
+            (l.levelWaveAmount, l.minorSpawnDelay, l.majorSpawnDelay, l.normalModeSlowdown) = (5, 3f, 4f, 2f);   // the owl's transport (wave 3) apart from the middle (wave 2)
             (l.bgColor, l.parallaxHolder) = (new Color(0.3f, 0.25f, 0.15f), level.clouds);
             level.clouds.largePrefabs = Array.Empty<GameObject>();
             l.boxPrefab = GroundLevel2Crate();
@@ -40,24 +37,6 @@ namespace Host
             }
             (c.rightEngine, c.topEngine, c.bottomEngine) = (Engine("RightEngine", 24f, 0f), Engine("TopEngine", 0f, 24f), Engine("BottomEngine", 0f, -24f));
             return crate;
-        }
-
-        /// <summary>A platform drifting in, turning, with three turrets around it.</summary>
-        static GameObject GroundLevel2RotatingTurret()
-        {
-            var platform = Enemy("RotatingTurret", 48f, 48f, 10f, 60);
-            var r = platform.AddComponent<RotatingTurret>();
-            r.platformHandler = platform.GetComponent<Damageable>();
-            r.children = new[] { 0f, 120f, 240f }.Select(a =>
-            {
-                var turret = New("Turret", platform.transform, ShipsEnemy);
-                turret.transform.localPosition = Quaternion.Euler(0f, 0f, a) * new Vector3(0f, 34f);
-                Damageable d = Body(turret, 16f, 16f, 3f);
-                (d.countsAsUnit, d.scoreValue) = (false, 20);
-                EnemyGun(turret.transform, Pattern.Line, 1, 0f, 2.5f);
-                return d;
-            }).ToArray();
-            return platform;
         }
 
         /// <summary>The boss turns to face the fleet: its up is the fleet's way, its right the screen's up. A shield
@@ -118,58 +97,11 @@ namespace Host
 
         static void GroundLevel2SharedEnemies()
         {
-            if (manager.stoppingShootingFighter == null)
-            {
-                manager.stoppingShootingFighter = Straight(Enemy("StoppingFighter", 24f, 16f, 2f, 10));
-                EnemyGun(manager.stoppingShootingFighter.transform, Pattern.Line, 1, 0f, 2f);
-            }
-            if (manager.targetingEnemyPrefab == null)
-            {
-                var fighter = Enemy("TargetingFighter", 24f, 16f, 1f, 10);
-                var te = fighter.AddComponent<TargetingEnemy>();
-                (te.turnPerSecond, te.exhaust) = (180f, Part("Exhaust", fighter.transform, 8f, 8f, 0f, -12f));
-                manager.targetingEnemyPrefab = fighter;
-            }
-            if (manager.tortoiseEnemyPrefab == null)
-            {
-                var tortoise = GroundLevel2StrongShip("TortoiseShip", 64f, 48f, 12f, 60);
-                var turret = New("Turret", tortoise.transform);
-                turret.AddComponent<TrippleShootingTurret>();
-                EnemyGun(turret.transform, Pattern.Spread, 3, 15f, 2f);
-                manager.tortoiseEnemyPrefab = tortoise;
-            }
-            if (manager.hunterEnemyPrefab == null)
-            {
-                var hunter = GroundLevel2StrongShip("HunterShip", 48f, 32f, 8f, 50);
-                var h = hunter.AddComponent<HunterEnemy>();
-                (h.aimingRay, h.firingRay) = (GroundLevel2Ray("AimingRay", hunter.transform, 0f, 90f), GroundLevel2Ray("FiringRay", hunter.transform, 2f, 90f));
-                manager.hunterEnemyPrefab = hunter;
-            }
-            if (manager.carrierEnemyPrefab == null)
-            {
-                var carrier = GroundLevel2StrongShip("CarrierShip", 48f, 96f, 14f, 80);
-                carrier.AddComponent<CarrierEnemy>().broadSiders = new[] { 24f, 0f, -24f }.Select(y =>
-                {
-                    var side = EnemyGun(carrier.transform, Pattern.Circle, 10, 40f, 0.4f).gameObject;
-                    side.transform.localPosition = new Vector3(0f, y);
-                    side.SetActive(false);
-                    return side;
-                }).ToArray();
-                manager.carrierEnemyPrefab = carrier;
-            }
             if (manager.spaceBaseMine == null)
             {
                 manager.spaceBaseMine = Enemy("BaseMine", 16f, 16f, 1f, 5, ShipsEnemy, 0f);
                 manager.spaceBaseMine.GetComponent<Damageable>().countsAsUnit = false;
                 manager.spaceBaseMine.AddComponent<StraightMovingMine>();
-            }
-            if (manager.carrierMissilePrefab == null)
-            {
-                var missile = Straight(Enemy("Missile", 8f, 20f, 1f, 5, DestructibleEnemyBullets, 0f));
-                missile.tag = "missile";
-                missile.GetComponent<Damageable>().countsAsUnit = false;
-                missile.AddComponent<DamagingCollision>().damage = 2f;
-                manager.carrierMissilePrefab = missile;
             }
         }
     }

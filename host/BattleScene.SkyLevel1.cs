@@ -50,12 +50,6 @@ namespace Host
                 var t = manager.targetingEnemyPrefab.AddComponent<TargetingEnemy>();
                 (t.turnPerSecond, t.exhaust) = (180f, Part("Exhaust", t.transform, 8f, 8f, 0f, -10f));
             }
-            if (manager.rhinoPrefab == null)
-            {
-                manager.rhinoPrefab = Enemy("Rhino", 40f, 32f, 4f, 20);
-                manager.rhinoPrefab.AddComponent<SinEnemyMovement>();
-                EnemyGun(manager.rhinoPrefab.transform, Pattern.Spread, 3, 15f, 2f);
-            }
         }
 
         // ---------- the weapon platform ----------

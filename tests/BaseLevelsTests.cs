@@ -11,11 +11,16 @@ namespace Game.Tests
     /// there as its own doing.</summary>
     public class BaseLevelsTests
     {
-        /// <summary>A battle on the first level, stopped once its intro is skipped and its objective told; then the
-        /// manager handed gameLevels[n] as its Awake hands the saved level, and that level's own lines played.</summary>
-        static GenericLevelManager Behind(int n)
+        /// <summary>A battle on the first level, the armour perks of two bosses before taken, stopped once its intro is
+        /// skipped and its objective told; then the manager handed gameLevels[n] as its Awake hands the saved level, and
+        /// that level's own lines played.</summary>
+        static GenericLevelManager Behind(int n, params AllyDescriptor.AType[] allies)
         {
-            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, allies: allies, prepare: s =>
+            {
+                s.AddPickUp(0, PickupDescriptor.PICKUP_TYPE.LIGHTLY_ARMORED);
+                s.AddPickUp(0, PickupDescriptor.PICKUP_TYPE.HEAVILY_ARMORED);
+            });
             Battle.Run("wait 1");
             Battle.Run("press Attack");
             MasterLevelManager m = Battle.Manager;
@@ -45,13 +50,20 @@ namespace Game.Tests
             Battle.Steer(() => point(), seconds, fire: true, levelOnly: true, until: until);
 
         [Fact]
-        public void SecondGroundLevelRunsItsWavesToTheShieldedBossWhoseFallReachesSteam()
+        public void SecondGroundLevelRunsItsWavesWithTheOwlAlongAndTheGirlsRescueToTheShieldedBossWhoseFallReachesSteam()
         {
-            var level = Assert.IsType<GroundLevel2Manager>(Behind(5));
-            Assert.Equal(3, level.wavesLeft);
+            var level = Assert.IsType<GroundLevel2Manager>(Behind(5, AllyDescriptor.AType.OWL_BRUTE));
+            Assert.Equal(level.levelWaveAmount, level.wavesLeft);
 
             string steam = Steam(() =>
             {
+                Battle.Hunt(60f, () => Battle.Find("Rescue_").Length > 0, "Transport");
+                Battle.TakeRescue();
+                Assert.True(Battle.Session.isAllyUnlocked(AllyDescriptor.AType.UNKILLABLE_GIRL));
+                Battle.FlyTo(-200f, 0f);
+                Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
+                Assert.Contains("text: Hi! Thanks!", Battle.Screen());
+                Battle.SkipDialogs();
                 Battle.Hunt(120f, () => level.bossSpawned);
                 Assert.Equal(0, level.wavesLeft);
                 Assert.Contains("text: Warning: boss approaching!", Battle.Screen());
@@ -157,11 +169,12 @@ namespace Game.Tests
             Boss<SpiderBoss>(level);
             Damageable ship = Battle.Ship.GetComponent<Damageable>();
 
-            ship.TakeDamage(ship.maxhp);
+            ship.TakeDamage(ship.maxhp * 2f);                       // through its armour
             Battle.Run("wait 4");
 
             DefeatMenu defeat = level.eventManager.dMenu;
             Assert.True(defeat.isActiveAndEnabled);
+            Assert.InRange(defeat.progressBar.fillAmount, 0f, 1f);
             Assert.Equal(Color.white, defeat.bossPortrait.color);    // the boss was reached
             Assert.Equal(level.spawnedBossReference.GetComponent<SpriteRenderer>().sprite, defeat.bossPortrait.sprite);
         }
