@@ -25,12 +25,12 @@ namespace Game.Tests
             Battle.Run("press Attack");
             MasterLevelManager m = Battle.Manager;
             m.activeLevel.gameObject.SetActive(false);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Battle.Session.levelNum = n;
             m.gameLevels[n].SetActive(true);
             m.activeLevel = m.gameLevels[n].GetComponent<GenericLevelManager>();
             Battle.Frames(1);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             return m.activeLevel;
         }
 
@@ -63,7 +63,7 @@ namespace Game.Tests
                 Battle.FlyTo(-200f, 0f);
                 Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
                 Assert.Contains("text: Hi! Thanks!", Battle.Screen());
-                Battle.SkipDialogs();
+                Battle.WaitOutDialogs();
                 Battle.Hunt(120f, () => level.bossSpawned);
                 Assert.Equal(0, level.wavesLeft);
                 Assert.Contains("text: Warning: boss approaching!", Battle.Screen());
@@ -84,9 +84,11 @@ namespace Game.Tests
             level.wavesLeft = 1;                                    // the next wave is the boss
             var boss = Boss<ShieldedBoss>(level);
             Battle.FlyTo(Battle.Ship.transform.position.x, 0f);
+            Battle.Run("wait 1");                                   // the shots fired before it came have flown
+            float hp = boss.damageable.getHp();
 
             FireAt(() => boss.transform.position, 9f);
-            Assert.Equal(boss.damageable.maxhp, boss.damageable.getHp());
+            Assert.Equal(hp, boss.damageable.getHp());
             Assert.True(boss.shield.activeSelf);
             Assert.Contains(Battle.Find("Crate"), c => Mathf.Abs(c.transform.position.y) == 136f);   // summoned while it bashes
 
@@ -213,7 +215,7 @@ namespace Game.Tests
             Damageable king = Boss<Damageable>(level);
             Battle.Run("wait 4");                                   // in its place
             king.TakeDamage(king.maxhp);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Battle.Run("wait 2.5");
 
             Assert.Equal(survival ? 2 : 1, Battle.Find("Award").Length);
@@ -227,7 +229,7 @@ namespace Game.Tests
                 Battle.Run("press Pickup");
                 for (int i = 0; i < 40 && !level.gameCompleteMenu.isActiveAndEnabled; i++)
                 {
-                    Battle.SkipDialogs();
+                    Battle.WaitOutDialogs();
                     Battle.Run("wait 0.5");
                 }
             });

@@ -35,6 +35,7 @@ namespace Game.Tests
                 session.players[players == 1 ? 0 : i].SelectAlly(players == 1 ? i : 0, allies[i]);
             }
             session.settings.playTutorial = tutorial;
+            session.settings.dialogueDuration = 0;                  // short lines, as a player may choose
             prepare?.Invoke(session);
             UnityEngine.Random.InitState(seed);
             SceneManager.LoadScene(Host.BattleScene.Name);
@@ -152,14 +153,10 @@ namespace Game.Tests
         public static void Hunt(float seconds, Func<bool> until, string wanted = "") =>
             Steer(() => Targets(wanted).Select(d => (Vector3?)d.transform.position).FirstOrDefault(), seconds, true, true, until);
 
-        /// <summary>Plays the conversation out: each line closed with Attack until no dialog is showing.</summary>
-        public static void SkipDialogs()
+        /// <summary>Plays the conversation out: each line stays its time, until no dialog is showing.</summary>
+        public static void WaitOutDialogs()
         {
-            for (int i = 0; i < 40 && (Manager.showingDialogs || GameObject.Find("Dialog") != null); i++)
-            {
-                Run("press Attack");
-                Run("wait 0.1");
-            }
+            for (int i = 0; i < 600 && (Manager.showingDialogs || GameObject.Find("Dialog") != null); i++) Run("wait 0.1");
         }
     }
 }

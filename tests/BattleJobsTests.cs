@@ -12,31 +12,31 @@ namespace Game.Tests
         public void TutorialWalksThroughItsStepsAndLoadsTheFirstLevel()
         {
             Battle.Start(tutorial: true);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Assert.Contains("text: Move with WASD/Arrow keys", Battle.Screen());
             Battle.Run("press Special");                        // early: the special lesson still waits for its own
 
             Battle.Run("axis \"Move Horizontal\" 1 1.5");       // three coins in a row
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Assert.True(Battle.Session.currentScore > 8);
             Battle.FlyTo(-200f, 0f);
             Battle.Hunt(30f, () => Battle.Session.currentScore >= 24);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
 
             Assert.Single(Battle.Manager.allies[0].Skip(1));   // the drone for the formation lesson
             Battle.Run("press \"Formation Change\"");
             Battle.Run("wait 0.3");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Assert.Matches("text: Press .* to use your special", Battle.Screen());
             Battle.Run("press Special");
             Battle.Run("wait 0.1");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
 
             Assert.Single(Battle.Find("TutorialEnd"));
             Battle.FlyTo(0f, 0f);
             Battle.Run("press Pickup");
             Battle.Run("wait 0.1");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Battle.Run("wait 2.5");
 
             Assert.False(Battle.Session.settings.playTutorial);
@@ -50,10 +50,9 @@ namespace Game.Tests
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
             var level = Assert.IsType<SpaceLevel1Manager>(Battle.Manager.activeLevel);
             Assert.Equal(level.levelWaveAmount, level.wavesLeft);   // easy mode adds no wave
-            Battle.Run("wait 1");
-            Battle.Run("press Attack");                            // the intro skipped
+            Battle.Run("wait 13");                                 // the intro played out
             Assert.Contains("text: Objective: rescue someone.", Battle.Screen());
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
 
             Battle.Hunt(60f, () => Battle.Find("Rescue_priest").Length > 0, "Transport");
             Assert.Equal(level.levelWaveAmount / 2, level.wavesLeft);
@@ -61,14 +60,19 @@ namespace Game.Tests
             Battle.TakeRescue();
             Assert.True(Battle.Session.isAllyUnlocked(AllyDescriptor.AType.ALLIGATOR_PRIEST));
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
-            Assert.Contains("text: You rescued me.", Battle.Screen());
+            Battle.Run("press Attack");
+            Battle.Run("wait 0.5");
+            Assert.Contains("text: You rescued me.", Battle.Screen());    // Attack does not close a line
+            Battle.Run("wait 2");
+            Assert.Contains("text: Thank you. I will fly with you.", Battle.Screen());
 
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Battle.Hunt(60f, () => level.bossSpawned);
             string screen = Battle.Screen();
             Assert.Contains("text: WARNING", screen);
             Assert.Contains("text: Warning: boss approaching!", screen);
             Assert.Equal(0, level.wavesLeft);
+            Battle.Run("wait 5");                                  // what still drifts across leaves, and nothing new comes
             Assert.Empty(level.parallaxHolder.GetComponentsInChildren<SpriteRenderer>());
         }
 
@@ -78,14 +82,14 @@ namespace Game.Tests
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, allies: AllyDescriptor.AType.ALLIGATOR_PRIEST);
             Battle.Run("wait 1");
             Battle.Run("press Attack");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             GenericLevelManager level = Battle.Manager.activeLevel;
             level.wavesLeft = level.levelWaveAmount / 2 + 1;        // the first waves flown: the next one is the middle
 
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
             Assert.Contains("text: Good to have you with us.", Battle.Screen());
             Assert.Single(Battle.Find("Transport").Concat(Battle.Find("WeaponCrate")));   // flying in, or shot down and dropping its weapon
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
 
             Assert.Equal(1, Battle.Session.allyProgress[(int)AllyDescriptor.AType.PLAYER][(int)AllyDescriptor.AType.ALLIGATOR_PRIEST]);
         }
@@ -96,7 +100,7 @@ namespace Game.Tests
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
             Battle.Run("wait 1");
             Battle.Run("press Attack");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             GenericLevelManager level = Battle.Manager.activeLevel;
             level.wavesLeft = 1;                                    // the waves flown: the next one is the boss
 
@@ -330,7 +334,7 @@ namespace Game.Tests
         public void AllyShotDownSaysItsLastLineAndIsGoneForTheRun()
         {
             Battle.Start(tutorial: true, allies: AllyDescriptor.AType.ALLIGATOR_PRIEST);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Damageable priest = Battle.Manager.allies[0][1];
 
             priest.TakeDamage(priest.maxhp);
@@ -352,7 +356,7 @@ namespace Game.Tests
             Battle.Start();
             Battle.Run("wait 1");
             Battle.Run("press Attack");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             Battle.Session.currentScore = 1234;
             Damageable ship = Battle.Ship.GetComponent<Damageable>();
 

@@ -55,7 +55,7 @@ namespace Game.Tests
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
             Battle.Run("wait 1");
             Battle.Run("press Attack");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             GenericLevelManager level = Battle.Manager.activeLevel;
 
             Battle.Frames(1);
@@ -98,7 +98,7 @@ namespace Game.Tests
             Battle.Start();
             Battle.Run("wait 1");
             Battle.Run("press Attack");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             int called = 0;
 
             Battle.Manager.eventManager.StartConversation(new ConversationManager.Converastion(new[]
@@ -107,8 +107,7 @@ namespace Game.Tests
                 new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_start_2"),
             }, false, () => called++));
             Assert.Contains("text: Where am I?", Battle.Screen());
-            Battle.Run("wait 0.1");
-            Battle.Run("press Attack");
+            Battle.Run("wait 2.1");
             Assert.Contains("text: Simulation AI", Battle.Screen());
             Assert.Equal(0, called);
             Battle.Run("wait 4");

@@ -33,7 +33,7 @@ namespace Game.Tests
         /// <summary>The waves flown, the next one is the boss: its warning, then the boss itself.</summary>
         static T Boss<T>(GenericLevelManager level) where T : Component
         {
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             level.wavesLeft = 1;
             for (int i = 0; i < 20 * 60 && level.spawnedBossReference == null; i++) PlayerLoop.RunFrame();
             return level.spawnedBossReference.GetComponent<T>();
@@ -48,7 +48,7 @@ namespace Game.Tests
         {
             GenericLevelManager level = Begin(n);
             Assert.Contains("text: " + objective, Battle.Screen());
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
 
             Battle.Hunt(60f, () => Battle.Find("Rescue_").Length > 0, "Transport");
             Assert.Equal(level.levelWaveAmount / 2, level.wavesLeft);
@@ -57,7 +57,7 @@ namespace Game.Tests
             Battle.FlyTo(-200f, 0f);                                // back to face what comes
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
             Assert.Contains("text: " + rescued, Battle.Screen());
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
 
             Battle.Hunt(60f, () => level.bossSpawned);
             Assert.Contains("text: WARNING", Battle.Screen());
@@ -65,7 +65,7 @@ namespace Game.Tests
             string printed = Battle.Printed(log =>
             {
                 Battle.Run("wait 6");                               // it comes in and speaks
-                Battle.SkipDialogs();
+                Battle.WaitOutDialogs();
                 Battle.Hunt(90f, () => log.ToString().Contains(achievement), boss);
             });
             Assert.Contains($"Steam: achievement {achievement} set", printed);
@@ -133,7 +133,7 @@ namespace Game.Tests
         public void SecondSkyLevelSendsSixMissilesFromOneSideEverySixteenSeconds()
         {
             Begin(3);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             GameObject[] missiles = Battle.Find("Missile");
             Assert.Equal(6, missiles.Length);
             Assert.Single(missiles.Select(m => m.transform.position.y).Distinct());   // all from above or all from below

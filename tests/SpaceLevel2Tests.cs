@@ -18,7 +18,7 @@ namespace Game.Tests
         {
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, prepare: s => s.levelNum = 1);
             Battle.Run("wait 1");
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             return Level;
         }
 
@@ -41,7 +41,7 @@ namespace Game.Tests
                 Battle.Run(step);                                  // one player, easy, the first ship; the intro skipped
             GenericLevelManager first = Battle.Manager.activeLevel;
             Assert.IsType<SpaceLevel1Manager>(first);
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             first.wavesLeft = 1;
             Battle.Hunt(60f, () => first.spawnedBossReference != null);
             Damageable tortoise = first.spawnedBossReference.GetComponent<Damageable>();
@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.Equal(1, Battle.Session.levelNum);
             SpaceLevel2Manager level = Level;
             Assert.Contains("text: Objective: keep going.", Battle.Screen());
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             level.wavesLeft = level.levelWaveAmount / 2 + 1;       // the first waves flown: the next one is the middle
             Battle.Hunt(60f, () => Battle.Find("Transport").Length > 0);
             Assert.Contains("text: Fire everything!", Battle.Screen());
@@ -64,7 +64,7 @@ namespace Game.Tests
             Battle.Hunt(30f, () => Battle.Manager.showingDialogs);
             Assert.Contains("text: Much obliged for the rescue.", Battle.Screen());
 
-            Battle.SkipDialogs();
+            Battle.WaitOutDialogs();
             level.wavesLeft = 1;                                   // the last waves flown
             Battle.Hunt(60f, () => level.bossSpawned);
             string screen = Battle.Screen();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Rewired;
 
 public class DialogBox : MonoBehaviour
 {
@@ -103,8 +102,7 @@ public class DialogBox : MonoBehaviour
         {
             timeLeft -= Time.deltaTime;
         }
-        bool skipped = Time.timeScale > 0f && ReInput.players.GetPlayer(0).GetButtonDown(PlayerInputAxes.GetFireButtonName(0));
-        if (timeLeft <= 0f || skipped)
+        if (timeLeft <= 0f)
         {
             Close();
         }
