@@ -28,7 +28,6 @@ public class DialogBox : MonoBehaviour
     private OnDialogClose onClose;
     private float timeLeft;
     private bool slowedDown;
-    private bool justShown;
     // Lines asked for while a line that someone waits on is up take their turn after it, so every onClose is called
     private readonly Queue<Action> waiting = new Queue<Action>();
 
@@ -60,7 +59,6 @@ public class DialogBox : MonoBehaviour
             slowedDown = true;
             Time.timeScale = SLOWDOWN_TIME_SCALE;
         }
-        justShown = true;
     }
 
     public Sprite getPortrait(string portraitName)
@@ -85,11 +83,6 @@ public class DialogBox : MonoBehaviour
 
     void Update()
     {
-        if (justShown)
-        {
-            justShown = false;
-            return;
-        }
         // A slowed-down line runs in real time; a paused game (timeScale 0) holds the line
         if (slowedDown)
         {
