@@ -173,7 +173,7 @@ public class Session
         return Session.SAVE_FILE_PATH;
     }
 
-    private const int CURRENT_SAVE_FILE_VERSION = 4;
+    private const int CURRENT_SAVE_FILE_VERSION = 5;
     public struct Version
     {
         public const int base_level_2_objective     = 0;
@@ -181,6 +181,7 @@ public class Session
         public const int EXTRA_ALLIES               = 2;
         public const int SHIP_UNLOCKS               = 3;
         public const int RUN_PROGRESS_SAVE          = 4;
+        public const int SKIP_CONVERSATIONS         = 5;
     };
     private bool saveInProgress;
 
@@ -459,7 +460,7 @@ public class Session
         try
         {
             //Save Version
-            BinaryWriter tSaver = new BinaryWriter(new FileStream(Session.GetFileSavePath(), FileMode.Create), Encoding.UTF8);
+            using BinaryWriter tSaver = new BinaryWriter(new FileStream(Session.GetFileSavePath(), FileMode.Create), Encoding.UTF8);
             tSaver.Write(Session.CURRENT_SAVE_FILE_VERSION);
 
             tSaver.Write(TranslationHandler.getInstance().language);
@@ -538,7 +539,7 @@ public class Session
         {
             if (hasSaveFile())
             {
-                BinaryReader tLoader = new BinaryReader(new FileStream(Session.GetFileSavePath(), FileMode.Open));
+                using BinaryReader tLoader = new BinaryReader(new FileStream(Session.GetFileSavePath(), FileMode.Open));
                 this.loadedSaveVer = tLoader.ReadInt32();
                 string languageOld = tLoader.ReadString();
                 settings.Load(tLoader, this.loadedSaveVer);
@@ -606,9 +607,9 @@ public class Session
                 tLoader.Close();
 
                 if (string.IsNullOrEmpty(languageOld)) { languageOld = "en"; }
-                if (languageOld == "en")
+                if (languageOld == "en" || languageOld == "ru")
                 {
-                    TranslationHandler.getInstance().SetLanguage("en");
+                    TranslationHandler.getInstance().SetLanguage(languageOld);
                 }
 
 

@@ -78,6 +78,10 @@ public class Settings
             dialogueDuration = 1;
         }
         skipDeathAnim = reader.ReadBoolean();
+        if (saveVer >= Session.Version.SKIP_CONVERSATIONS)
+        {
+            skipPlotConversations = reader.ReadBoolean();
+        }
     }
 
     public void Save(BinaryWriter writer)
@@ -114,5 +118,6 @@ public class Settings
         }
         writer.Write(dialogueDuration);
         writer.Write(skipDeathAnim);
+        writer.Write(skipPlotConversations);
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -46,6 +47,8 @@ namespace Game.Tests
             Session session = Session.getInstance();
 
             Assert.True(File.Exists(Session.GetFileSavePath() + "1.bak"));
+            Assert.DoesNotContain(System.IO.Path.GetFullPath(Session.GetFileSavePath()),       // the reader let the file go
+                Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget));
             Assert.False(session.gameInProgress);
             Assert.Equal(AllyDescriptor.AllyUnlockStatus.LOCKED, session.allyUnlockStatus[(int)AllyDescriptor.AType.ALLIGATOR_PRIEST]);
         }
