@@ -156,7 +156,7 @@ public class ConversationManager
         if (banterConversations[(int)a1][(int)a2] != null)
         {
             int k = banterConversations[(int)a1][(int)a2].conversations.Count - 1;
-            return banterConversations[(int)a1][(int)a2].conversations[Random.Range(0, k)];
+            return banterConversations[(int)a1][(int)a2].conversations[Random.Range(0, k + 1)];
         }
         return null;
     }

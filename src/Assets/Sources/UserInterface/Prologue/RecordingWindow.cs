@@ -150,7 +150,7 @@ public class RecordingWindow : MonoBehaviour {
         }
         if (Session.getInstance().allyProgress[firstAlly][secondAlly] > LINES_PER_PAGE)
         {
-            curText += "\n<color=red>" + string.Format(TranslationHandler.Translate("press_key_to_scroll"), page + 1, ((Session.getInstance().allyProgress[firstAlly][secondAlly] / LINES_PER_PAGE) + 1)) + "</color>";
+            curText += "\n<color=red>" + string.Format(TranslationHandler.Translate("press_key_to_scroll"), page + 1, (((Session.getInstance().allyProgress[firstAlly][secondAlly] - 1) / LINES_PER_PAGE) + 1)) + "</color>";
         }
 
         descriptionText.text = curText;
@@ -160,7 +160,7 @@ public class RecordingWindow : MonoBehaviour {
     {
 
         page++;
-        int maxPageTurns = (Session.getInstance().allyProgress[firstAlly][secondAlly])/ LINES_PER_PAGE;
+        int maxPageTurns = (Session.getInstance().allyProgress[firstAlly][secondAlly] - 1)/ LINES_PER_PAGE;
         ++maxPageTurns;
         if (page >= maxPageTurns)
         {
