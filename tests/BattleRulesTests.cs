@@ -93,6 +93,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HeavyArmourSlowsTheShipByATenth()
+        {
+            Battle.Start(tutorial: true, prepare: s => s.players[0].selectedPickups.Add(PickupDescriptor.PICKUP_TYPE.HEAVILY_ARMORED));
+            Battle.Run("axis \"Move Horizontal\" 1 0.5");         // up to full speed
+            float x = Battle.Ship.transform.position.x;
+
+            Battle.Run("axis \"Move Horizontal\" 1 0.2");
+
+            Assert.Equal(0.2f * 270f, Battle.Ship.transform.position.x - x, 1);
+        }
+
+        [Fact]
         public void ConversationShowsItsLinesOneByOneThenCallsBack()
         {
             Battle.Start();

@@ -346,13 +346,13 @@ public class ShipControls : MonoBehaviour {
                 currentMaxSpeed *= (1 - ((float)mainShipComponent.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY] * mainShipComponent.activeEffects[i].time / mainShipComponent.activeEffects[i].maxtime));
             }
 
-            if (Session.getInstance().players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.HEAVILY_ARMORED)) {
-                currentMaxSpeed *= 0.9f;
-            }
-
             if (mainShipComponent.activeEffects[i].buffType == BuffDebuff.TYPE.MOVESPEED_CHANGE_ASSASSIN) {
                 currentMaxSpeed = (1+(float)mainShipComponent.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY]) * currentMaxSpeed;
             }
+        }
+
+        if (Session.getInstance().players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.HEAVILY_ARMORED)) {
+            currentMaxSpeed *= 0.9f;
         }
 
         return currentMaxSpeed;
