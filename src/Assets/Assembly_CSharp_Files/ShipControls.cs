@@ -148,7 +148,7 @@ public class ShipControls : MonoBehaviour {
 
     void Update () {
 
-        lastBoundCheck += Time.fixedDeltaTime;
+        lastBoundCheck += Time.deltaTime;
         if (lastBoundCheck > 2 ) {
             RefreshBounds();
         }
@@ -274,6 +274,7 @@ public class ShipControls : MonoBehaviour {
                 {
                     Hstick = Mathf.Sign(Hstick);
                 }
+                speedSum += 1;
                 transform.position += new Vector3((getMaxSpeed() * Hstick * movementVector.x) * delta, 0, 0);
             }
         }
@@ -334,6 +335,7 @@ public class ShipControls : MonoBehaviour {
                 {
                     Vstick = Mathf.Sign(Vstick);
                 }
+                speedSum += 1;
                 transform.position += new Vector3(0, getMaxSpeed() * movementVector.y * Vstick * delta, 0);
             }
         }
