@@ -216,5 +216,27 @@ namespace Game.Tests
             Assert.Equal(type, Battle.Session.players[0].selectedWeapon);
             Assert.True(target.getHp() < target.maxhp, type + " did not hit");
         }
+
+        /// <summary>A weapon whose component is turned off holds its fire; turned on again it fires.</summary>
+        [Theory]
+        [InlineData(WeaponDescriptor.WEAPON_TYPE.PLAYER_NORMAL)]
+        [InlineData(WeaponDescriptor.WEAPON_TYPE.HITSCANGUN)]
+        public void WeaponTurnedOffHoldsItsFire(WeaponDescriptor.WEAPON_TYPE type)
+        {
+            Battle.Start(tutorial: true);
+            Battle.Manager.bonusHandler.EquipWeapon(type, Battle.Ship.GetComponent<ShipControls>());
+            Battle.Frames(1);
+            WeaponRegistrator weapon = Battle.Ship.GetComponentInChildren<WeaponRegistrator>();
+            GameObject barricade = Battle.Manager.gameLevels[0].GetComponent<SpaceLevel1Manager>().barricadePrefab;
+            Damageable target = Battle.Enemy(barricade, 0f, 0f, angle: 0f);
+
+            weapon.enabled = false;
+            Battle.Run("hold Attack 1");
+            Assert.Equal(target.maxhp, target.getHp());
+
+            weapon.enabled = true;
+            Battle.Run("hold Attack 1");
+            Assert.True(target.getHp() < target.maxhp);
+        }
     }
 }

@@ -42,12 +42,9 @@ public class BurstGun : WeaponRegistrator
 
     public void OnDisable()
     {
-        if (enabled)
+        if (activeShipControls != null)
         {
-            if (activeShipControls != null)
-            {
-                activeShipControls.RemoveFiringWeapon(GunFire);
-            }
+            activeShipControls.RemoveFiringWeapon(GunFire);
         }
     }
 

@@ -47,12 +47,9 @@ public class HitscanGun : WeaponRegistrator
 
     public void OnDisable()
     {
-        if (enabled)
+        if (activeShipControls != null)
         {
-            if (activeShipControls != null)
-            {
-                activeShipControls.RemoveFiringWeapon(GunFire);
-            }
+            activeShipControls.RemoveFiringWeapon(GunFire);
         }
     }
 

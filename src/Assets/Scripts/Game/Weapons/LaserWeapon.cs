@@ -58,12 +58,9 @@ public class LaserWeapon : WeaponRegistrator
 
     public void OnDisable()
     {
-        if (enabled)
+        if (activeShipControls != null)
         {
-            if (activeShipControls != null)
-            {
-                activeShipControls.RemoveFiringWeapon(GunFire);
-            }
+            activeShipControls.RemoveFiringWeapon(GunFire);
         }
     }
 
