@@ -331,6 +331,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstMedalScoresToo()
+        {
+            Battle.Start(tutorial: true);
+            GameObject medal = IxnenexPoolManager.Create(Battle.Manager.medalPrefab, new Vector3(0f, 0f), Quaternion.identity);
+            medal.GetComponent<MedalPickup>().Init(0);                // the medal the third level drops
+            Battle.Run("wait 1");
+
+            Battle.FlyTo(0f, 0f);
+
+            Assert.False(medal.activeSelf);
+            Assert.Equal(225ul, Battle.Session.currentScore);        // 150 points, x1.5 in normal mode
+        }
+
+        [Fact]
         public void AllyShotDownSaysItsLastLineAndIsGoneForTheRun()
         {
             Battle.Start(tutorial: true, allies: AllyDescriptor.AType.ALLIGATOR_PRIEST);

@@ -17,7 +17,7 @@ public class MedalPickup : MonoBehaviour {
 		medalType = _medalType;
 		GetComponent<SpriteRenderer> ().sprite = medalSprites [medalType];
 
-		scoreValue = 150 * (ulong)medalType;
+		scoreValue = 150 * (ulong)(medalType + 1);
 	}
 	
 	// Update is called once per frame
