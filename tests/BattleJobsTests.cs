@@ -228,6 +228,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WeaponLeftLyingFadesOutAndComesBackSeenWhenDroppedAgain()
+        {
+            Battle.Start(tutorial: true);
+            GameObject crate = Battle.Manager.bonusHandler.CreateRandomWeaponPickup(0f, 0f);
+            Battle.Run("wait 18");
+            Assert.False(crate.activeSelf);
+
+            Assert.Same(crate, Battle.Manager.bonusHandler.CreateRandomWeaponPickup(0f, 0f));
+            Battle.Run("wait 1");
+
+            Assert.Equal(1f, crate.GetComponent<SpriteRenderer>().color.a);
+        }
+
+        [Fact]
         public void AlliesFireWithTheShipAndThePriestsHitsChargeItsHeal()
         {
             Battle.Start(tutorial: true, allies: AllyDescriptor.AType.ALLIGATOR_PRIEST);

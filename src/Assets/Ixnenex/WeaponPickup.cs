@@ -76,6 +76,9 @@ public class WeaponPickup : MonoBehaviour {
                      bool _finite, bool _alwaysShow) {
 		alwaysShow = _alwaysShow;
         sr = GetComponent<SpriteRenderer>();
+        if (sr != null) {
+            sr.color = new Color(sr.color.r, sr.color.g, sr.color.b, 1f);
+        }
         finite = _finite;
         lifeTime = 0f;
         pickupUI = _pickupUI;
