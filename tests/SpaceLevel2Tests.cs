@@ -93,6 +93,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RayTurnedOnWhileItFadesOutStaysOn()
+        {
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, prepare: s => s.levelNum = 1);
+            Level.enabled = false;
+            LaserRay ray = Level.aimingLaserRays[0];
+            ray.TurnOn();
+            Battle.Run("wait 0.5");
+
+            ray.TurnOff(false);
+            Battle.Run("wait 0.1");
+            ray.TurnOn();
+            Battle.Run("wait 0.5");
+
+            Assert.True(ray.turnedOn && ray.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheHuntersRayStopsAtCoverAndItsDeathSetsTheAchievementHidesTheCoverAndLeavesTheAwards()
         {
             SpaceLevel2Manager level = StartOnTheSecondLevel();

@@ -140,6 +140,7 @@ public class LaserRay : MonoBehaviour
         }
         lastObjectHit = null;
         turnedOn = true;
+        StopAllCoroutines();
         StartCoroutine(ExpandLaser());
     }
 
