@@ -71,6 +71,9 @@ public class FollowerOwl : MonoBehaviour {
         } while (t < ORB_SCALE_TIME);
         t = 0f;
         do {
+            if (targetObject == null) {
+                break;
+            }
             healProjectile.transform.position = Vector3.Lerp(transform.position, targetObject.transform.position, t / ORB_FLY_TIME);
             t += Time.deltaTime;
             yield return null;

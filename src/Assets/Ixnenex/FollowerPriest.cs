@@ -69,6 +69,9 @@ public class FollowerPriest : MonoBehaviour {
         } while (t < ORB_SCALE_TIME);
         t = 0f;
         do {
+            if (targetObject == null) {
+                break;
+            }
             orb.transform.position = Vector3.Lerp(transform.position, targetObject.transform.position, t / ORB_FLY_TIME);
             t += Time.deltaTime;
             yield return null;
