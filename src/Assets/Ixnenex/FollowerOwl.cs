@@ -14,6 +14,7 @@ public class FollowerOwl : MonoBehaviour {
 
     const float ORB_SCALE_TIME = 0.1f;
     const float ORB_FLY_TIME = 0.25f;
+    List<GameObject> healProjectiles = new List<GameObject>();
 
     void Start () {
         owner = GetComponent<ShipVisuals>().sc;
@@ -61,6 +62,7 @@ public class FollowerOwl : MonoBehaviour {
 
     IEnumerator HealRoutine(Damageable targetObject) {
         GameObject healProjectile = IxnenexPoolManager.Create(healPrefab, transform.position, Quaternion.identity);
+        healProjectiles.Add(healProjectile);
         healProjectile.transform.localScale = Vector3.zero;
         float t = 0f;
         do {
@@ -85,10 +87,15 @@ public class FollowerOwl : MonoBehaviour {
             }
             targetObject.Heal(healCoeff);
         }
+        healProjectiles.Remove(healProjectile);
         IxnenexPoolManager.Return(healProjectile);
     }
 
     void OnDisable() {
+        foreach (var healProjectile in healProjectiles) {
+            IxnenexPoolManager.Return(healProjectile);
+        }
+        healProjectiles.Clear();
         Session.getInstance().bulletProgresses[owner.playerNum].owlSpecialCharged = null;
     }
 }
