@@ -109,6 +109,9 @@ public class PlayerInputAxes {
             return iconNames;
         } else {
             Rewired.Controller currentController = playerInputs[0].controllers.GetLastActiveController();
+            if (currentController == null) {
+                currentController = playerInputs[0].controllers.GetController<Rewired.Keyboard>(0);
+            }
             switch (currentController.type) {
                 case Rewired.ControllerType.Mouse:
                 case Rewired.ControllerType.Keyboard:
