@@ -51,7 +51,7 @@ public class AllyDeathHandler : MonoBehaviour
 			deathTime += Time.deltaTime;
 			float num2 = Mathf.Max(0.1f, 1f - deathTime / DEATH_TIME_GOING_DOWN);
 			base.transform.localScale = new Vector3(num2, num2);
-			base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y + (float)Random.Range(-5, 5) * Time.deltaTime);
+			base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y + (float)Random.Range(-5, 5) * Time.deltaTime, base.transform.position.z);
 		}
 	}
 }
