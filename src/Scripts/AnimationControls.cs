@@ -197,7 +197,7 @@ public class MuzzleFlash : MonoBehaviour
             {
                 lastShot -= Time.deltaTime;
                 float scale = Mathf.SmoothStep(0, 1, (lastShot / muzzleDisappearTime));
-                transform.localScale = new Vector3(scale, scale);
+                transform.localScale = initialScale * scale;
             }
         }
     }
