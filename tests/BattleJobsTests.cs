@@ -94,15 +94,34 @@ namespace Game.Tests
             Assert.Equal(1, Battle.Session.allyProgress[(int)AllyDescriptor.AType.PLAYER][(int)AllyDescriptor.AType.ALLIGATOR_PRIEST]);
         }
 
-        [Fact]
-        public void BossFallsThenAPerkTakenEndsTheLevelWhichSavesAndLoadsTheNext()
+        /// <summary>The first level begun, its intro skipped and its waves flown: the next one is the boss.</summary>
+        static GenericLevelManager FirstLevelAtItsLastWave()
         {
             Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY);
             Battle.Run("wait 1");
             Battle.Run("press Attack");
             Battle.WaitOutDialogs();
             GenericLevelManager level = Battle.Manager.activeLevel;
-            level.wavesLeft = 1;                                    // the waves flown: the next one is the boss
+            level.wavesLeft = 1;
+            return level;
+        }
+
+        [Fact]
+        public void LastWaveFlownWhileABigUnitIsAboutBringsTheBossOnceItIsDown()
+        {
+            GenericLevelManager level = FirstLevelAtItsLastWave();
+            Battle.Manager.SpawnGuardShip(400f, 0f, 150f, 0f);
+
+            Battle.Run("wait 13");
+            Assert.Equal((0, false), (level.wavesLeft, level.bossSpawned));   // no boss while the guardship is about
+            Battle.Hunt(60f, () => level.bossSpawned, "PlatformTurret");
+            Assert.True(level.bossSpawned);
+        }
+
+        [Fact]
+        public void BossFallsThenAPerkTakenEndsTheLevelWhichSavesAndLoadsTheNext()
+        {
+            GenericLevelManager level = FirstLevelAtItsLastWave();
 
             string printed = Battle.Printed(() => Battle.Hunt(120f, () => Battle.Find("Award").Length > 0, "Turret"));
             Assert.True(level.spawnedBossReference == null);

@@ -106,7 +106,7 @@ public class SpaceLevel1Manager : GenericLevelManager
 
         if (masterLevelManager.showingDialogs || showingIntro || eventManager.conversationScheduled()) return;
 
-        if (wavesLeft > 0)
+        if (wavesLeft > 0 || !bossSpawned)
         {
             lastMeteorSpawn += Time.deltaTime;
             lastMajorSpawn += Time.deltaTime;
@@ -115,7 +115,8 @@ public class SpaceLevel1Manager : GenericLevelManager
             {
                 lastMajorSpawn = 0;
                 lastMinorSpawn--;
-                wavesLeft--;
+                if (wavesLeft > 0)
+                    wavesLeft--;
 
                 if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
