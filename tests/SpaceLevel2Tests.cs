@@ -14,9 +14,9 @@ namespace Game.Tests
         static SpaceLevel2Manager Level => Assert.IsType<SpaceLevel2Manager>(Battle.Manager.activeLevel);
 
         /// <summary>A run saved on the second level, started as Continue starts it, with its opening talk played out.</summary>
-        static SpaceLevel2Manager StartOnTheSecondLevel()
+        static SpaceLevel2Manager StartOnTheSecondLevel(int seed = 1)
         {
-            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, prepare: s => s.levelNum = 1);
+            Battle.Start(difficulty: Session.DIFFICULTY_MODE.EASY, seed: seed, prepare: s => s.levelNum = 1);
             Battle.Run("wait 1");
             Battle.WaitOutDialogs();
             return Level;
@@ -107,6 +107,25 @@ namespace Game.Tests
             Battle.Run("wait 0.5");
 
             Assert.True(ray.turnedOn && ray.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheLevelSendsTwoMeteorFieldsAtMostThenTheirWaveBringsTheExplosiveShipsInLanes()
+        {
+            SpaceLevel2Manager level = StartOnTheSecondLevel(seed: 2);
+            level.wavesLeft = 40;                                  // waves enough for a third meteor roll
+            int fields = 0, meteors = 0;
+
+            Battle.Hunt(120f, () =>
+            {
+                int now = Battle.Find("RedMeteor").Length + Battle.Find("BlueMeteor").Length;
+                if (now > meteors + 5) fields++;
+                meteors = now;
+                return Battle.Find("ExplosiveShip").Any(ship => ship.transform.position.x > 300f);
+            }, "Rhino");
+
+            Assert.Equal(2, fields);
+            Assert.Equal(3, Battle.Find("ExplosiveShip").Count(ship => ship.transform.position.x > 300f));
         }
 
         [Fact]

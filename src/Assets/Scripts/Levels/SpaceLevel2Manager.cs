@@ -142,6 +142,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                         if (r == 0 && maxMeteorFields > 0)
                         {
                             masterLevelManager.SpawnMeteorField();
+                            maxMeteorFields--;
                         }
                         else if (r == 0)
                         {
