@@ -156,6 +156,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WiggleShiftsAnObjectAlongItsOwnAxesWhileItIsDrawnAndPutsItBackAfter()
+        {
+            Battle.Start(tutorial: true);
+            var wiggle = new GameObject("Wiggle").AddComponent<HorizontalWiggle>();
+            wiggle.transform.rotation = Quaternion.Euler(0f, 0f, 90f);   // its own right is the view's up
+            var drawn = new List<Vector3>();
+            Action draw = () => drawn.Add(wiggle.transform.position);
+            PlayerLoop.FrameEnd += draw;
+            try { Battle.Run("wait 0.5"); }
+            finally { PlayerLoop.FrameEnd -= draw; }
+
+            Assert.Contains(drawn, p => p.y > 1f);
+            Assert.All(drawn, p => Assert.Equal(0f, p.x, 3));
+            Assert.Equal(0f, wiggle.transform.position.magnitude, 3);
+        }
+
+        [Fact]
         public void BulletPassesThroughShipsOfItsOwnSide()
         {
             Battle.Start(tutorial: true, players: 2);

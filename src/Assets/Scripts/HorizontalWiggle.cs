@@ -30,14 +30,14 @@ public class HorizontalWiggle : MonoBehaviour
     void Update()
     {
         lifeTime += Time.deltaTime;
+        artisticShiftVector = new Vector3(horizontalShift * Mathf.Sin(lifeTime * 2f * wiggleSpeed), verticalShift * Mathf.Cos(lifeTime * 3f * wiggleSpeed));
         if (independentFromDirection)
         {
-            artisticShiftVector = new Vector3(horizontalShift * Mathf.Sin(lifeTime * 2f * wiggleSpeed), verticalShift * Mathf.Cos(lifeTime * 3f * wiggleSpeed));
+            transform.position += artisticShiftVector;
         } else
         {
-            transform.Translate(-artisticShiftVector);
+            transform.Translate(artisticShiftVector);
         }
-        transform.position += artisticShiftVector;
 
     }
 
