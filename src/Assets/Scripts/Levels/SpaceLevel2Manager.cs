@@ -113,7 +113,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                             masterLevelManager.SpawnTransport(new Damageable.OnDeath((GameObject transport) => {
                                 //Move the bonuses
                                 StartCoroutine(masterLevelManager.MoveBonuses(new GameObject[]{
-                                    masterLevelManager.bonusHandler.CreateAllyPickup(1, transport.transform.position.x, this.transform.position.y, (GameObject obj, ShipControls owner) => {
+                                    masterLevelManager.bonusHandler.CreateAllyPickup(1, transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
                                         //unlock gentleman snake
                                         Session.getInstance().allyUnlockStatus[(short)AllyDescriptor.AType.GENTLEMAN_SNAKE] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                         //create his robot conversation

@@ -138,7 +138,7 @@ public class SpaceLevel1Manager : GenericLevelManager
                         {
                             GameObject[] tempObj = new GameObject[]
                             {
-                               masterLevelManager.bonusHandler.CreateAllyPickup(0, transport.transform.position.x, transform.position.y, delegate
+                               masterLevelManager.bonusHandler.CreateAllyPickup(0, transport.transform.position.x, transport.transform.position.y, delegate
                                {
                                    Session.getInstance().allyUnlockStatus[1] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                    if (!Session.getInstance().settings.skipPlotConversations)

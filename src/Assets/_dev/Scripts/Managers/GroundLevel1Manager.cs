@@ -56,7 +56,7 @@ public class GroundLevel1Manager : GenericLevelManager
                         masterLevelManager.SpawnTransport(delegate (GameObject transport)
                         {
                             GameObject[] pickups = new GameObject[1];
-                            pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(4, transport.transform.position.x, transform.position.y, delegate (GameObject obj, ShipControls owner)
+                            pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(4, transport.transform.position.x, transport.transform.position.y, delegate (GameObject obj, ShipControls owner)
                             {
                                 Session.getInstance().allyUnlockStatus[5] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                 eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { new ConversationManager.ConversationLine("owl_name", "owl_joy", "owl_rescued_1"), new ConversationManager.ConversationLine("owl_name", "owl_normal", "owl_rescued_2") }, true));

@@ -58,7 +58,7 @@ public class GroundLevel2Manager : GenericLevelManager
                         masterLevelManager.SpawnTransport(delegate (GameObject transport)
                         {
                             GameObject[] pickups = new GameObject[1];
-                            pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(5, transport.transform.position.x, transform.position.y, delegate (GameObject obj, ShipControls owner)
+                            pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(5, transport.transform.position.x, transport.transform.position.y, delegate (GameObject obj, ShipControls owner)
                             {
                                 Session.getInstance().allyUnlockStatus[6] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                 eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { new ConversationManager.ConversationLine("girl_name", "girl_joy", "girl_rescued_1"), new ConversationManager.ConversationLine("girl_name", "girl_normal", "girl_rescued_2") }, true));

@@ -51,7 +51,7 @@ public class SkyLevel1Manager : GenericLevelManager
                         masterLevelManager.SpawnTransport(delegate (GameObject transport)
                         {
                             GameObject[] pickups = new GameObject[1];
-                            pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(2, transport.transform.position.x, transform.position.y, delegate (GameObject obj, ShipControls owner)
+                            pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(2, transport.transform.position.x, transport.transform.position.y, delegate (GameObject obj, ShipControls owner)
                             {
                                 Session.getInstance().allyUnlockStatus[3] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                 eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { new ConversationManager.ConversationLine("veteran_name", "veteran_normal", "veteran_rescued_1"), new ConversationManager.ConversationLine("veteran_name", "veteran_normal", "veteran_rescued_2") }, true));
