@@ -26,7 +26,7 @@ public class RotatingRazor : MonoBehaviour {
     public void Init(float startx, float starty, float targetx, float targety, float _takePositionTime = 2f) {
         startPos = new Vector3(startx, starty);
         targetPos = new Vector3(targetx, targety);
-        razorTopRotating = true;
+        razorTopRotating = false;
         generateDirection();
         damageable.Init();
         damageable.deathCallbacks.Add(HandleDeath);
