@@ -101,6 +101,7 @@ public class SpiderBoss : MonoBehaviour
     {
         AchievementWrapper.Complete(AchievementWrapper.AType.BOSS_7_DEAD);
         CancelInvoke("SpawnFighers");
+        CancelInvoke("Charge");
         lEvents.StartConversation(new ConversationManager.Converastion(new[]
         {
             new ConversationManager.ConversationLine("oxelg_captain", "boss7", "base_level_1_boss_destroyed", DialogBox.ActiveBgType.Dying),
