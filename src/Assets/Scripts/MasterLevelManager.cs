@@ -548,7 +548,7 @@ public class MasterLevelManager : MonoBehaviour
         switch (Random.Range(1, amount))
         {
             case 1:
-                switch (Random.Range(1, 4))
+                switch (Random.Range(0, 3))
                 {
                     case 0:
                         SpawnStraightEnemyMovingShip(shootingBarricadePrefab, 500, 0, 90, 35);
@@ -598,7 +598,7 @@ public class MasterLevelManager : MonoBehaviour
                 SpawnStraightEnemyMovingShip(carrierEnemyPrefab, side == 0 ? -410 : 410, side == 0 ? -127.5f : 127.5f, side == 0 ? -90 : 90, 30);
                 break;
             case 2:
-                SpawnStraightEnemyMovingShip(carrierEnemyPrefab, 410, 127.5f, side == 0 ? -90 : 90, 30);
+                SpawnStraightEnemyMovingShip(carrierEnemyPrefab, 410, 127.5f, 90, 30);
                 SpawnStraightEnemyMovingShip(carrierEnemyPrefab, -410, -127.5f, -90, 30);
                 break;
         }
