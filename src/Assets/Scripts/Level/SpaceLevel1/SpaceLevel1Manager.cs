@@ -513,7 +513,7 @@ public class SpaceLevel1Manager : GenericLevelManager
 
             float val = t / 4f;
             float val2 = ((-val) * (val - 2));
-            spaceStation.position -= new Vector3(BASE_BARRICADE_SPEED_H * t, 0);
+            spaceStation.position -= new Vector3(BASE_BARRICADE_SPEED_H * t * Time.deltaTime, 0);
 
             for (int i = 0; i < masterLevelManager.playerShips.Length; i++)
             {
