@@ -147,7 +147,7 @@ public class SpriteBackgroundLayer : BackgroundLayerBase {
 				{
 					sprites[index].flipY = true;
 				}
-				else
+				else if (!randomizeSpriteFlips)
 				{
 					sprites[index].flipY = false;
 				}
@@ -184,7 +184,7 @@ public class SpriteBackgroundLayer : BackgroundLayerBase {
 		for (j = 0; j < spriteEntities.Length; j++)
 		{
 			currentWeight += spriteEntities[j].weight;
-			if (roll <= currentWeight)
+			if (roll < currentWeight)
 			{
 				if (preventUsingSameSprite && j == lastUsedSprite)
 				{
