@@ -355,6 +355,9 @@ public class TortoiseBoss : MonoBehaviour
             yield return null;
         }
 
+        if (damageable.isDead)
+            yield break;
+
         stage = Stage.LastStand;
          
         if(stage3Cannons != null && Session.getInstance().difficultyMode != Session.DIFFICULTY_MODE.EASY)
