@@ -451,7 +451,7 @@ public class SpaceLevel2Manager : GenericLevelManager
 
         //Make the lasers visible
         laserAmount = 2;
-        float columnWidth = 510 / (2 * (laserAmount));
+        float columnWidth = 510f / (2 * (laserAmount));
         for (int i = 0; i < laserAmount; ++i)
         {
             aimingLaserRays[i].TurnOn();
