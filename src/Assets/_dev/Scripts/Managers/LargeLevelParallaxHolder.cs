@@ -39,7 +39,7 @@ public class LargeLevelParallaxHolder : BackgroundLayerBase
         }
 
         cloudTimer += deltaTime;
-        if (cloudsEnabled && cloudTimer >= cloudInterval)
+        if (cloudsEnabled && cloudPrefabs.Length > 0 && cloudTimer >= cloudInterval)
         {
             SpawnCloud(false);
         }
