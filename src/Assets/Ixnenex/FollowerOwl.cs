@@ -92,10 +92,12 @@ public class FollowerOwl : MonoBehaviour {
     }
 
     void OnDisable() {
-        foreach (var healProjectile in healProjectiles) {
-            IxnenexPoolManager.Return(healProjectile);
+        if (enabled) {
+            foreach (var healProjectile in healProjectiles) {
+                IxnenexPoolManager.Return(healProjectile);
+            }
+            healProjectiles.Clear();
         }
-        healProjectiles.Clear();
         Session.getInstance().bulletProgresses[owner.playerNum].owlSpecialCharged = null;
     }
 }
