@@ -176,7 +176,7 @@ public class Session
     private const int CURRENT_SAVE_FILE_VERSION = 5;
     public struct Version
     {
-        public const int base_level_2_objective     = 0;
+        public const int INITIAL                    = 0;
         public const int EXTRA_SETTINGS             = 1;
         public const int EXTRA_ALLIES               = 2;
         public const int SHIP_UNLOCKS               = 3;
@@ -702,9 +702,9 @@ public class Session
         int characterProgress = 0;
         for (int i = 0; i < this.allyProgress[(int)ally].Length; i++)
         {
-            characterProgress += (int)this.allyProgress[(int)ally][i];
+            characterProgress += this.allyProgress[(int)ally][i];
         }
 
-        return (float)characterProgress / (float)allyPhraseAmount;
+        return (float)characterProgress / allyPhraseAmount;
     }
 }
