@@ -58,7 +58,7 @@ public class TranslationHandler
 				try{ 
 					dictionary.Add(line.Attribute("key").Value, line.Value);
 				}catch(Exception e){
-                    UnityEngine.Debug.LogError(string.Concat (new object[]{"Failed to add ",line.Attribute("key"), " key to dictionary:",e.Message }));
+                    UnityEngine.Debug.LogError("Failed to add " + line.Attribute("key") + " key to dictionary:" + e.Message);
 				}
 			}
 		}
