@@ -303,7 +303,7 @@ public class TitleScreenMenu : MonoBehaviour
             {
                 for (int i = 1; i < session.allyUnlockStatus.Length; i++)
                 {
-                    if (session.allyUnlockStatus[i] > 0)
+                    if (session.allyUnlockStatus[i] > AllyDescriptor.AllyUnlockStatus.LOCKED)
                     {
                         session.players[0].SelectAlly(session.players[0].initiallySelectedAllies.Count, (AllyDescriptor.AType)i);
                     }
@@ -431,7 +431,7 @@ public class TitleScreenMenu : MonoBehaviour
 
         if (idx < 2)
         {
-            if (allyType != AllyDescriptor.AType.NONE && session.allyUnlockStatus[(int)allyType] > 0)
+            if (allyType != AllyDescriptor.AType.NONE && session.allyUnlockStatus[(int)allyType] > AllyDescriptor.AllyUnlockStatus.LOCKED)
             {
                 if (session.isAllyInUse(allyType))
                 {

@@ -23,7 +23,7 @@ public class CharacterRelationButton : MonoBehaviour {
         activeCallback = _onAllySelect;
         charImage.sprite = db.getPortrait(portraitName);
         charIndex = (int)aType;
-        if (((short)Session.getInstance().allyUnlockStatus[(int)aType]) == ((short)0))
+        if (Session.getInstance().allyUnlockStatus[(int)aType] == AllyDescriptor.AllyUnlockStatus.LOCKED)
         {
             charImage.color = Color.black;
             for (int i = 0; i < heartFills.Length; i++)

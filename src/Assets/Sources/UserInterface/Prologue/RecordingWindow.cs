@@ -68,7 +68,7 @@ public class RecordingWindow : MonoBehaviour {
 
     public void ChooseFirstAlly(int idx)
     {
-        if (((short)Session.getInstance().allyUnlockStatus[idx]) == ((short)0))
+        if (Session.getInstance().allyUnlockStatus[idx] == AllyDescriptor.AllyUnlockStatus.LOCKED)
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("character_unavailable"), false, false);
             return;
