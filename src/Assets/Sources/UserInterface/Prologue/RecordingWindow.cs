@@ -78,17 +78,17 @@ public class RecordingWindow : MonoBehaviour {
         rightCharMenu.TurnOn();
         descriptionText.text = string.Empty;
         firstAlly = idx;
-        int totalRelations = 0;
+        int otherAlly = 0;
         for (int i = 0; i < characterButtons.Length; i++)
         {
-            if (totalRelations == idx)
+            if (otherAlly == idx)
             {
-                totalRelations++;
+                otherAlly++;
             }
-            int mcl = ConversationManager.getInstance().getMaxConversationLevel((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)totalRelations);
-            characterButtons[i].SetAlly((AllyDescriptor.AType)totalRelations, db, DEFAULT_PORTRAITS[(AllyDescriptor.AType)totalRelations], ChooseSecondAlly, 
-                ((float)Session.getInstance().allyProgress[idx][totalRelations])/((float)mcl));
-            totalRelations++;
+            int maxConversationLevel = ConversationManager.getInstance().getMaxConversationLevel((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)otherAlly);
+            characterButtons[i].SetAlly((AllyDescriptor.AType)otherAlly, db, DEFAULT_PORTRAITS[(AllyDescriptor.AType)otherAlly], ChooseSecondAlly, 
+                ((float)Session.getInstance().allyProgress[idx][otherAlly])/maxConversationLevel);
+            otherAlly++;
         }
     }
 
@@ -115,13 +115,13 @@ public class RecordingWindow : MonoBehaviour {
     {
 
         string curText = string.Empty;
-        int tmcl = ConversationManager.getInstance().getMaxConversationLevel((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly);
+        int maxConversationLevel = ConversationManager.getInstance().getMaxConversationLevel((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly);
         for (int i = 0; i < LINES_PER_PAGE; i++)
         {
             if (page * LINES_PER_PAGE + i < Session.getInstance().allyProgress[firstAlly][secondAlly])
             {
                 curText += "<color=red>" + ((page * LINES_PER_PAGE) + i + 1) + "/" +
-                    (tmcl == Session.getInstance().allyProgress[firstAlly][secondAlly] ? tmcl.ToString() : "?") +
+                    (maxConversationLevel == Session.getInstance().allyProgress[firstAlly][secondAlly] ? maxConversationLevel.ToString() : "?") +
                     ":</color>\n";
                 ConversationManager.Converastion conv =
                     ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly, (page * LINES_PER_PAGE) + i);
@@ -137,7 +137,7 @@ public class RecordingWindow : MonoBehaviour {
                     curText = TranslationHandler.Translate("no_conversations_talk_more");
                 } else
                 {
-                    if (((page * LINES_PER_PAGE) + i) >= tmcl)
+                    if (((page * LINES_PER_PAGE) + i) >= maxConversationLevel)
                     {
                         curText += "\n" + TranslationHandler.Translate("all_known");
                     } else
