@@ -51,11 +51,11 @@ public class TitleScreenMenu : MonoBehaviour
 
     private void Awake()
     {
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(false, ControllerType.Mouse, "Default", "Default");
+        ReInput.players.GetPlayer(0).controllers.maps.SetMapsEnabled(false, ControllerType.Mouse, "Default", "Default");
         Time.timeScale = 1.0f;
         Cursor.visible = true;
         Cursor.lockState = CursorLockMode.None;
-        inputHandler = ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID);
+        inputHandler = ReInput.players.GetPlayer(0);
         session = Session.getInstance();
         if (session.gameInProgress) mainMenu.GetComponent<GamepadMenu>().SetIndex(CONTINUE_BUTTON_INDEX);
         else mainMenu.GetComponent<GamepadMenu>().buttons[CONTINUE_BUTTON_INDEX].gameObject.GetComponent<Selectable>().interactable = false;
@@ -97,9 +97,9 @@ public class TitleScreenMenu : MonoBehaviour
 
     void ProceedToNewSinglePlayerGame()
     {
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(false, ControllerType.Keyboard, "Default", "CoopP1");
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, SINGLE_PLAYER_KEYBOARD_LAYOUT_ID);
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "Default");
+        ReInput.players.GetPlayer(0).controllers.maps.SetMapsEnabled(false, ControllerType.Keyboard, "Default", "CoopP1");
+        ReInput.players.GetPlayer(0).controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, SINGLE_PLAYER_KEYBOARD_LAYOUT_ID);
+        ReInput.players.GetPlayer(0).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "Default");
 
         session.PrepareForGame(1, 0, false, false);
         advanceToDifficulty();
@@ -107,12 +107,12 @@ public class TitleScreenMenu : MonoBehaviour
 
     void ProceedToCoopGame()
     {
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(false, ControllerType.Keyboard, "Default", "Default");
+        ReInput.players.GetPlayer(0).controllers.maps.SetMapsEnabled(false, ControllerType.Keyboard, "Default", "Default");
 
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, COOP_P1_KEYBOARD_LAYOUT_ID);
+        ReInput.players.GetPlayer(0).controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, COOP_P1_KEYBOARD_LAYOUT_ID);
         ReInput.players.GetPlayer(1).controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, COOP_P2_KEYBOARD_LAYOUT_ID);
 
-        ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "CoopP1");
+        ReInput.players.GetPlayer(0).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "CoopP1");
         ReInput.players.GetPlayer(1).controllers.maps.SetMapsEnabled(true, ControllerType.Keyboard, "Default", "CoopP2");
 
         session.PrepareForGame(2, 0, false, false);
@@ -580,7 +580,7 @@ public class TitleScreenMenu : MonoBehaviour
         if (!startingBattle)
         {
             startingBattle = true;
-            ReInput.players.GetPlayer(SINGLE_PLAYER_KEYBOARD_LAYOUT_ID).controllers.maps.SetMapsEnabled(true, ControllerType.Mouse, "Default", "Default");
+            ReInput.players.GetPlayer(0).controllers.maps.SetMapsEnabled(true, ControllerType.Mouse, "Default", "Default");
             if (Session.getInstance().settings.playTutorial)
             {
                 shipSelectionMenu.interactable = false;
