@@ -155,8 +155,7 @@ public class ConversationManager
     {
         if (banterConversations[(int)a1][(int)a2] != null)
         {
-            int k = banterConversations[(int)a1][(int)a2].conversations.Count - 1;
-            return banterConversations[(int)a1][(int)a2].conversations[Random.Range(0, k + 1)];
+            return banterConversations[(int)a1][(int)a2].conversations[Random.Range(0, banterConversations[(int)a1][(int)a2].conversations.Count)];
         }
         return null;
     }
