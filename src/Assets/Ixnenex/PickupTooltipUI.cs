@@ -12,7 +12,7 @@ public class PickupTooltipUI : MonoBehaviour
     {
         target = _target;
         tooltipText.text = text;
-        HideToolltip();
+        HideTooltip();
     }
 
     public void ShowTooltip()
@@ -21,7 +21,7 @@ public class PickupTooltipUI : MonoBehaviour
         Follow();
     }
 
-    public void HideToolltip()
+    public void HideTooltip()
     {
         tooltipText.gameObject.SetActive(false);
     }

@@ -155,7 +155,7 @@ public class WeaponPickup : MonoBehaviour {
 
             if (!alwaysShow) {
                 if (pickupUI != null) {
-                    pickupUI.HideToolltip();
+                    pickupUI.HideTooltip();
                 }
             }
         }
