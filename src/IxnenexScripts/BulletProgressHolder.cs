@@ -18,7 +18,7 @@ public class BulletProgressHolder
     public const int OWL_HIT_LIMIT = 1;
     public const int GIRL_HIT_LIMIT = 15;
 
-    public SpecialCharged priestSpecialChaged;
+    public SpecialCharged priestSpecialCharged;
     public SpecialCharged snakeSpecialCharged;
     public SpecialCharged veteranSpecialCharged;
     public SpecialCharged girlSpecialCharged;
@@ -37,7 +37,7 @@ public class BulletProgressHolder
 
     public void AddPriestHit()
     {
-        IncreaseCheckHitProgress(ref priestBulletProgress,PRIEST_HIT_LIMIT, priestSpecialChaged);
+        IncreaseCheckHitProgress(ref priestBulletProgress,PRIEST_HIT_LIMIT, priestSpecialCharged);
     }
 
     public void AddSnakeHit()

@@ -14,7 +14,7 @@ public class FollowerPriest : MonoBehaviour {
 
     void Start () {
         owner = GetComponent<ShipVisuals>().sc;
-        Session.getInstance().bulletProgresses[owner.playerNum].priestSpecialChaged = PriestSpecial;
+        Session.getInstance().bulletProgresses[owner.playerNum].priestSpecialCharged = PriestSpecial;
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
         if (manager.session.allyUnlockStatus[1] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
             advancedGun.gameObject.SetActive(true);
@@ -90,6 +90,6 @@ public class FollowerPriest : MonoBehaviour {
         if (enabled && orb.gameObject != null && orb.activeInHierarchy) { 
             orb.gameObject.SetActive(false);
         }
-        Session.getInstance().bulletProgresses[owner.playerNum].priestSpecialChaged = null;
+        Session.getInstance().bulletProgresses[owner.playerNum].priestSpecialCharged = null;
     }
 }
