@@ -40,18 +40,18 @@ public class AllyDeathHandler : MonoBehaviour
 			lastExplosion -= Time.deltaTime;
 			if (lastExplosion < 0.01f)
 			{
-				GameObject obj = IxnenexPoolManager.Create(EffectDirector.activeDirector.silentExplosionPrefab, new Vector3(base.transform.position.x + (float)Random.Range(-12, 12), base.transform.position.y + (float)Random.Range(-12, 12), base.transform.position.z), UIUtil.RandomAngle());
-				float num = base.transform.localScale.x * Random.Range(0.1f, 0.15f);
-				obj.transform.localScale = new Vector3(num, num);
+				GameObject explosion = IxnenexPoolManager.Create(EffectDirector.activeDirector.silentExplosionPrefab, new Vector3(transform.position.x + Random.Range(-12, 12), transform.position.y + Random.Range(-12, 12), transform.position.z), UIUtil.RandomAngle());
+				float scale = transform.localScale.x * Random.Range(0.1f, 0.15f);
+				explosion.transform.localScale = new Vector3(scale, scale);
 				lastExplosion = 0.25f;
 			}
 		}
 		if (damageable.isDead)
 		{
 			deathTime += Time.deltaTime;
-			float num2 = Mathf.Max(0.1f, 1f - deathTime / DEATH_TIME_GOING_DOWN);
-			base.transform.localScale = new Vector3(num2, num2);
-			base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y + (float)Random.Range(-5, 5) * Time.deltaTime, base.transform.position.z);
+			float scale = Mathf.Max(MIN_SCALE, 1f - deathTime / DEATH_TIME_GOING_DOWN);
+			transform.localScale = new Vector3(scale, scale);
+			transform.position = new Vector3(transform.position.x, transform.position.y + Random.Range(-5, 5) * Time.deltaTime, transform.position.z);
 		}
 	}
 }
