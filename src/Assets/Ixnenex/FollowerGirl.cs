@@ -17,7 +17,7 @@ public class FollowerGirl : MonoBehaviour {
         Session.getInstance().bulletProgresses[owner.playerNum].girlSpecialCharged = GirlSpecial;
         fastCharge = Session.getInstance().players[owner.playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.GIRL_RELOAD_TIME);
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
-        if (manager.session.allyUnlockStatus[6] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
+        if (manager.session.allyUnlockStatus[(int)AllyDescriptor.AType.UNKILLABLE_GIRL] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
             advancedGun.gameObject.SetActive(true);
             advancedGun.GetComponentInChildren<WeaponRegistrator>().Init(owner, GetComponent<Damageable>(), AllyDescriptor.AType.UNKILLABLE_GIRL);
         }

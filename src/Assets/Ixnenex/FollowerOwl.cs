@@ -20,7 +20,7 @@ public class FollowerOwl : MonoBehaviour {
         owner = GetComponent<ShipVisuals>().sc;
         Session.getInstance().bulletProgresses[owner.playerNum].owlSpecialCharged = OwlSpecial;
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
-        if (manager.session.allyUnlockStatus[5] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
+        if (manager.session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
             advancedGun.gameObject.SetActive(true);
             advancedGun.GetComponentInChildren<WeaponRegistrator>().Init(owner, GetComponent<Damageable>(), AllyDescriptor.AType.OWL_BRUTE);
         }

@@ -16,7 +16,7 @@ public class FollowerPriest : MonoBehaviour {
         owner = GetComponent<ShipVisuals>().sc;
         Session.getInstance().bulletProgresses[owner.playerNum].priestSpecialCharged = PriestSpecial;
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
-        if (manager.session.allyUnlockStatus[1] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
+        if (manager.session.allyUnlockStatus[(int)AllyDescriptor.AType.ALLIGATOR_PRIEST] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
             advancedGun.gameObject.SetActive(true);
             advancedGun.GetComponentInChildren<WeaponRegistrator>().Init(owner, GetComponent<Damageable>(), AllyDescriptor.AType.ALLIGATOR_PRIEST);
         }

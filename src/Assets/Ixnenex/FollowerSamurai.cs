@@ -15,7 +15,7 @@ public class FollowerSamurai : MonoBehaviour {
         d = GetComponent<Damageable>();
         Session.getInstance().bulletProgresses[owner.playerNum].xelgSpecialCharged = OxelgSpecial;
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
-        if (manager.session.allyUnlockStatus[4] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
+        if (manager.session.allyUnlockStatus[(int)AllyDescriptor.AType.OXELG_SAMURAI] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL) {
             advancedGun.gameObject.SetActive(true);
             advancedGun.GetComponentInChildren<WeaponRegistrator>().Init(owner, GetComponent<Damageable>(), AllyDescriptor.AType.OXELG_SAMURAI);
         }
