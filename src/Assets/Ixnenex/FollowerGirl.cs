@@ -45,11 +45,11 @@ public class FollowerGirl : MonoBehaviour {
 
         List<Damageable> targets = manager.allies[owner.playerNum];
         Damageable mostAilingFriendly = null;
-        foreach (var acquaintage in targets) {
-            if (!acquaintage.isDead) {
-                if (mostAilingFriendly == null || acquaintage.getHp() < mostAilingFriendly.getHp()) {
-                    if (!acquaintage.hasBuff(BuffDebuff.TYPE.SHIELDED) && !acquaintage.hasBuff(BuffDebuff.TYPE.INVULNERABLE) && acquaintage.getHpPercentage() < 0.99f) {
-                        mostAilingFriendly = acquaintage;
+        foreach (var friendly in targets) {
+            if (!friendly.isDead) {
+                if (mostAilingFriendly == null || friendly.getHp() < mostAilingFriendly.getHp()) {
+                    if (!friendly.hasBuff(BuffDebuff.TYPE.SHIELDED) && !friendly.hasBuff(BuffDebuff.TYPE.INVULNERABLE) && friendly.getHpPercentage() < 0.99f) {
+                        mostAilingFriendly = friendly;
                     }
                 }
             }
@@ -57,11 +57,11 @@ public class FollowerGirl : MonoBehaviour {
 
         if (manager.session.currentPlayerAmount > 1) {
             targets = manager.allies[owner.playerNum == 0 ? 1 : 0];
-            foreach (var acquaintage in targets) {
-                if (!acquaintage.isDead) {
-                    if (mostAilingFriendly == null || acquaintage.getHp() < mostAilingFriendly.getHp()) {
-                        if (!acquaintage.hasBuff(BuffDebuff.TYPE.SHIELDED) && !acquaintage.hasBuff(BuffDebuff.TYPE.INVULNERABLE) && acquaintage.getHpPercentage() < 0.99f) {
-                            mostAilingFriendly = acquaintage;
+            foreach (var friendly in targets) {
+                if (!friendly.isDead) {
+                    if (mostAilingFriendly == null || friendly.getHp() < mostAilingFriendly.getHp()) {
+                        if (!friendly.hasBuff(BuffDebuff.TYPE.SHIELDED) && !friendly.hasBuff(BuffDebuff.TYPE.INVULNERABLE) && friendly.getHpPercentage() < 0.99f) {
+                            mostAilingFriendly = friendly;
                         }
                     }
                 }

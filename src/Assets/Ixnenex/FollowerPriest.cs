@@ -28,11 +28,11 @@ public class FollowerPriest : MonoBehaviour {
         }
         List<Damageable> targets = manager.allies[owner.playerNum];
         Damageable mostAilingFriendly = null;
-        foreach(var acquaintage in targets) {
-            if (!acquaintage.isDead) {
-                if (mostAilingFriendly == null || acquaintage.getHp() < mostAilingFriendly.getHp()) {
-                    if (acquaintage.getHpPercentage() < 0.99f) {
-                        mostAilingFriendly = acquaintage;
+        foreach(var friendly in targets) {
+            if (!friendly.isDead) {
+                if (mostAilingFriendly == null || friendly.getHp() < mostAilingFriendly.getHp()) {
+                    if (friendly.getHpPercentage() < 0.99f) {
+                        mostAilingFriendly = friendly;
                     }
                 }
             }
@@ -40,11 +40,11 @@ public class FollowerPriest : MonoBehaviour {
 
         if (manager.session.currentPlayerAmount > 1) {
             targets = manager.allies[owner.playerNum == 0 ? 1 : 0];
-            foreach (var acquaintage in targets) {
-                if (!acquaintage.isDead) {
-                    if (mostAilingFriendly == null || acquaintage.getHp() < mostAilingFriendly.getHp()) {
-                        if (acquaintage.getHpPercentage() < 0.99f) {
-                            mostAilingFriendly = acquaintage;
+            foreach (var friendly in targets) {
+                if (!friendly.isDead) {
+                    if (mostAilingFriendly == null || friendly.getHp() < mostAilingFriendly.getHp()) {
+                        if (friendly.getHpPercentage() < 0.99f) {
+                            mostAilingFriendly = friendly;
                         }
                     }
                 }
