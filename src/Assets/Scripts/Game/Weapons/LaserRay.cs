@@ -83,12 +83,12 @@ public class LaserRay : MonoBehaviour
             }
             if (laserWhite != null && laserWhite.Length > 0)
             {
-                var val = 0.9f + 0.1f * Mathf.Sin(lifeTime * 10);
-                var val2 = new Vector3(1f, 0.9f + 0.1f * Mathf.Sin(lifeTime * 16));
+                var alpha = 0.9f + 0.1f * Mathf.Sin(lifeTime * 10);
+                var whiteScale = new Vector3(1f, 0.9f + 0.1f * Mathf.Sin(lifeTime * 16));
                 for (int i = 0; i < laserWhite.Length; ++i)
                 {
-                    laserWhite[i].transform.localScale = val2;
-                    laserWhite[i].color = new Color(laserWhite[i].color.r, laserWhite[i].color.g, laserWhite[i].color.b, val);
+                    laserWhite[i].transform.localScale = whiteScale;
+                    laserWhite[i].color = new Color(laserWhite[i].color.r, laserWhite[i].color.g, laserWhite[i].color.b, alpha);
                 }
             }
         }
