@@ -181,7 +181,7 @@ public class Damageable : MonoBehaviour {
 			sr.material = damagedMaterial;
 			lastDamageTime = DAMAGE_WHILE_FLASH_TIME;
 			if (isPlayer && triggerInvulnerability)
-			if ((byte)Session.getInstance ().difficultyMode == (byte)Session.DIFFICULTY_MODE.EASY) { lastDamageTime += 0.3f; }
+			if (Session.getInstance ().difficultyMode == Session.DIFFICULTY_MODE.EASY) { lastDamageTime += 0.3f; }
 			flashColor = Color.white;
 		}
 
