@@ -91,6 +91,6 @@ public class UnlockableDescriptor
 
     public static ulong getNextUnlockableExp(UNLOCKABLE_TYPE currentUnlock)
     {
-        return (ulong)(BASE_UNLOCK_EXP * Math.Pow(1.4f, (byte) (currentUnlock + 1)));
+        return (ulong)(BASE_UNLOCK_EXP * Math.Pow(POW, (byte) (currentUnlock + 1)));
     }
 }
