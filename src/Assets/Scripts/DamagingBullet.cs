@@ -72,7 +72,7 @@ public class DamagingBullet : MonoBehaviour
 
     public float getDamage()
     {
-        if (currentBullet != null && currentBullet.p_playerNum > -1 && currentBullet.p_playerNum < 2)
+        if (currentBullet != null && currentBullet.p_playerNum > -1 && currentBullet.p_playerNum < Session.MAX_PLAYER_AMOUNT)
         {
             return this.damage * Session.getInstance().getDamageModifiers(currentBullet.p_playerNum, (AllyDescriptor.AType)currentBullet.p_allyType);
         }
@@ -86,7 +86,7 @@ public class DamagingBullet : MonoBehaviour
             hitTargetCallback(currentBullet.p_playerNum, target);
             used = true;
         }
-        if (currentBullet != null && currentBullet.p_playerNum > -1 && currentBullet.p_playerNum < 2 && currentBullet.p_allyType == UBlockhead.BulletAllyType.Player)
+        if (currentBullet != null && currentBullet.p_playerNum > -1 && currentBullet.p_playerNum < Session.MAX_PLAYER_AMOUNT && currentBullet.p_allyType == UBlockhead.BulletAllyType.Player)
         {
             Session session = Session.getInstance();
             if (session.players[currentBullet.p_playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.SPECIAL_GAUGE_FILL_ON_HITS))
