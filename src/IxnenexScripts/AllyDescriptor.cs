@@ -40,8 +40,6 @@ public class AllyDescriptor
           {AType.PLAYER, new AllyDescriptor(AType.PLAYER,"robo_name","robo_basic_desc","robo_medium_desc", "robo_full_desc")},
     };
 
-    private static Dictionary<string, int> ic;
-
     public AllyDescriptor(AType _aType, string _name, string _desc_basic, string _desc_medium, string _desc_full)
     {
         name = _name;
