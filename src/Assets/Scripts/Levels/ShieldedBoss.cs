@@ -85,7 +85,7 @@ public class ShieldedBoss : MonoBehaviour
         damageable.Init();
         if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
         {
-            damageable.AdjustHp(MOVEMENT_SPEED);
+            damageable.AdjustHp(50);
         }
         if (Session.getInstance().currentPlayerAmount > 1)
         {
