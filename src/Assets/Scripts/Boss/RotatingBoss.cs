@@ -74,7 +74,7 @@ public class RotatingBoss : MonoBehaviour {
     }
 
     void Stage1TurretDeath(GameObject turret) {
-        int undestroyedTurretCount = stage1turrets.Length; ;
+        int undestroyedTurretCount = stage1turrets.Length;
         for (int i = 0; i < stage1turrets.Length; i++) {
             if(stage1turrets[i].gameObject == turret) {
                 turret.SetActive(false);
@@ -163,7 +163,7 @@ public class RotatingBoss : MonoBehaviour {
         Vector3 targetPosition = new Vector3(120, 0, 0);
         Vector3 basePosition = new Vector3(120, -200, 0);
         float t = 0;
-        while (t < 4f) {
+        while (t < APPEAR_TIME) {
             t += Time.deltaTime;
             transform.position = Vector3.Lerp(basePosition, targetPosition, t / APPEAR_TIME);
             yield return null;
@@ -222,7 +222,7 @@ public class RotatingBoss : MonoBehaviour {
         lastStage = stage;
         stage = Stage.Rotation;
         lastAction = 0f;
-        currentDirection = (MOVE_DIRECTION)(ushort)Random.Range(0, 8);
+        currentDirection = (MOVE_DIRECTION)Random.Range(0, 8);
         currentMovementVector = GetMovementVector();
     }
 
