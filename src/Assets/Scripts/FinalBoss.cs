@@ -284,8 +284,7 @@ public class FinalBoss : MonoBehaviour
 			Damageable bottomDamageable = bottomGuardship.GetComponent<Damageable>();
 			bottomDamageable.TakeDamage(bottomDamageable.maxhp, true);
 		}
-		UbhShotCtrl[] componentsInChildren = GetComponentsInChildren<UbhShotCtrl>();
-		foreach (UbhShotCtrl ubhShotCtrl in componentsInChildren)
+		foreach (UbhShotCtrl ubhShotCtrl in GetComponentsInChildren<UbhShotCtrl>())
 		{
 			ubhShotCtrl.enabled = false;
 		}
