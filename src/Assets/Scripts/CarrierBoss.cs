@@ -24,7 +24,7 @@ public class CarrierBoss : MonoBehaviour
 	private const float AD_SPAWN_DELAY = 10f;
 	private float lastFighterSpawn;
 	private float lastAdSpawn;
-	private float lastBroadsider = 8f;
+	private float lastBroadsider = LAST_BROADISDER_DELAY;
 	private float lastExplosion;
 	private float lastRocketDoorOpen;
 	private bool moving = true;
@@ -142,9 +142,7 @@ public class CarrierBoss : MonoBehaviour
 		{
 			if (moving)
 				moveTime += Time.deltaTime;
-			float trueProgress = moveTime / FULL_MOVEMENT_CYCLE;
-
-			float t = trueProgress;
+			float t = moveTime / FULL_MOVEMENT_CYCLE;
 			if (movingForward)
 			{
 				t = Mathf.SmoothStep(0f, 1f, t);
@@ -303,10 +301,9 @@ public class CarrierBoss : MonoBehaviour
 	{
 		stage = Stage.Dead;
 
-		var ls = GetComponentsInChildren<UbhShotCtrl>();
-		foreach (UbhShotCtrl l in ls)
+		foreach (UbhShotCtrl shotCtrl in GetComponentsInChildren<UbhShotCtrl>())
 		{
-			l.enabled = false;
+			shotCtrl.enabled = false;
 		}
 
 		float t = 0f;
