@@ -99,7 +99,7 @@ public class TortoiseBoss : MonoBehaviour
 
     private void Stage1TurretDeath(GameObject turret)
     {
-        int lrest = stage1turrets.Length;
+        int undestroyedTurretCount = stage1turrets.Length;
 
         for(int i = 0; i < stage1turrets.Length; i++)
         {
@@ -113,11 +113,11 @@ public class TortoiseBoss : MonoBehaviour
             
             if(!stage1turrets[i].gameObject.activeInHierarchy)
             {
-                lrest--;
+                undestroyedTurretCount--;
             }
         }
 
-        if(lrest == 0)
+        if(undestroyedTurretCount == 0)
         {
             stage = Stage.TakeBackgroundPosition;
             StartCoroutine(TakeBgPos());
