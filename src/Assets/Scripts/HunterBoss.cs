@@ -328,8 +328,8 @@ public class HunterBoss : MonoBehaviour
         }
         if (damageable.getHpPercentage() < 0.5f)
         {
-            float gw = damageable.getHpPercentage() / 0.5f;
-            sr.color = new Color(1f, gw, gw, 1f);
+            float blend = damageable.getHpPercentage() / 0.5f;
+            sr.color = new Color(1f, blend, blend, 1f);
         }
     }
 
