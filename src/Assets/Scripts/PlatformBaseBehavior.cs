@@ -57,8 +57,8 @@ public class PlatformBaseBehavior : MonoBehaviour
         turret.gameObject.SetActive(false);
         platformCollider.enabled = true;
         GameObject burstFlame = IxnenexPoolManager.Create(EffectDirector.activeDirector.explosionPrefab, turret.transform.position, UIUtil.RandomAngle());
-        float gSc = UnityEngine.Random.Range(0.45f, 0.55f);
-        burstFlame.transform.localScale = new Vector3(gSc, gSc);
+        float explosionSize = UnityEngine.Random.Range(0.45f, 0.55f);
+        burstFlame.transform.localScale = new Vector3(explosionSize, explosionSize);
         burningFlame = IxnenexPoolManager.Create(EffectDirector.activeDirector.flamePrefab, turret.transform.position + new Vector3(0f,5f,0f), Quaternion.identity);
         burningFlame.GetComponent<BurningFlame>().Init(GetComponent<SpriteRenderer>());
     }
