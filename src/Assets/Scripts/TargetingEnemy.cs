@@ -82,7 +82,7 @@ public class TargetingEnemy : MonoBehaviour
 
     void OnBecameVisible()
     {
-        wasVisible = -(0.5f);
+        wasVisible = -0.5f;
     }
 
     void FixedUpdate()
