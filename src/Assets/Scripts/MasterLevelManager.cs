@@ -314,7 +314,7 @@ public class MasterLevelManager : MonoBehaviour
         
         for (int i=0;i<session.currentPlayerAmount;i++)
             if (session.players[i].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.SCORE_JUNKIE)) score  = (ulong)((float)score * 1.2f);
-        if (session.allyUnlockStatus[2]>=AllyDescriptor.AllyUnlockStatus.KNOW_MORE) score = (ulong)((float)score * 1.2f); 
+        if (session.allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE]>=AllyDescriptor.AllyUnlockStatus.KNOW_MORE) score = (ulong)((float)score * 1.2f); 
         ulong actualScore = score * session.comboMeter;
         session.currentScore += actualScore;
         scoreText.AddValue((int)actualScore);

@@ -97,7 +97,7 @@ public class SpaceLevel2Manager : GenericLevelManager
 
                     wavesLeft--;
 
-                    if (wavesLeft == levelWaveAmount - 2 && (short)Session.getInstance().allyUnlockStatus[5] >= 2
+                    if (wavesLeft == levelWaveAmount - 2 && Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE
                         && Session.getInstance().isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE)) 
                     {
                         masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback));

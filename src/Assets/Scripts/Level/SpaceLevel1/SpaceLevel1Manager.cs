@@ -140,7 +140,7 @@ public class SpaceLevel1Manager : GenericLevelManager
                             {
                                masterLevelManager.bonusHandler.CreateAllyPickup(0, transport.transform.position.x, transport.transform.position.y, delegate
                                {
-                                   Session.getInstance().allyUnlockStatus[1] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                                   Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.ALLIGATOR_PRIEST] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                    if (!Session.getInstance().settings.skipPlotConversations)
                                        eventManager.ScheduleConversation(new ConversationManager.Converastion(
     new ConversationManager.ConversationLine[]

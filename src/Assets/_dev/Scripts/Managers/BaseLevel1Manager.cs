@@ -38,7 +38,7 @@ public class BaseLevel1Manager : GenericLevelManager
             {
                 lastMajorSpawn = 0;
                 lastMinorSpawn--;
-                if (wavesLeft == levelWaveAmount - 2 && (short)session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= (int)AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback), false);
                     wavesLeft--;

@@ -45,7 +45,7 @@ public class GroundLevel1Manager : GenericLevelManager
                 wavesLeft--;
 
                 // spawn owl if should
-                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                 }
@@ -58,7 +58,7 @@ public class GroundLevel1Manager : GenericLevelManager
                             GameObject[] pickups = new GameObject[1];
                             pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(4, transport.transform.position.x, transport.transform.position.y, delegate (GameObject obj, ShipControls owner)
                             {
-                                Session.getInstance().allyUnlockStatus[5] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                                Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                 eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { new ConversationManager.ConversationLine("owl_name", "owl_joy", "owl_rescued_1"), new ConversationManager.ConversationLine("owl_name", "owl_normal", "owl_rescued_2") }, true));
                                 return true;
                             });

@@ -47,7 +47,7 @@ public class GroundLevel2Manager : GenericLevelManager
                 wavesLeft--;
 
                 // spawn owl if should
-                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                 }
@@ -60,7 +60,7 @@ public class GroundLevel2Manager : GenericLevelManager
                             GameObject[] pickups = new GameObject[1];
                             pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(5, transport.transform.position.x, transport.transform.position.y, delegate (GameObject obj, ShipControls owner)
                             {
-                                Session.getInstance().allyUnlockStatus[6] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                                Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.UNKILLABLE_GIRL] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                 eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { new ConversationManager.ConversationLine("girl_name", "girl_joy", "girl_rescued_1"), new ConversationManager.ConversationLine("girl_name", "girl_normal", "girl_rescued_2") }, true));
                                 return true;
                             });

@@ -39,7 +39,7 @@ public class SkyLevel1Manager : GenericLevelManager
                 wavesLeft--;
 
                 // spawn owl late
-                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                 }
@@ -53,7 +53,7 @@ public class SkyLevel1Manager : GenericLevelManager
                             GameObject[] pickups = new GameObject[1];
                             pickups[0] = masterLevelManager.bonusHandler.CreateAllyPickup(2, transport.transform.position.x, transport.transform.position.y, delegate (GameObject obj, ShipControls owner)
                             {
-                                Session.getInstance().allyUnlockStatus[3] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                                Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.HUMAN_VETERAN] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                 eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { new ConversationManager.ConversationLine("veteran_name", "veteran_normal", "veteran_rescued_1"), new ConversationManager.ConversationLine("veteran_name", "veteran_normal", "veteran_rescued_2") }, true));
                                 return true;
                             });

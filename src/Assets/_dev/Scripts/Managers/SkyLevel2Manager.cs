@@ -53,7 +53,7 @@ public class SkyLevel2Manager : GenericLevelManager
                 wavesLeft--;
 
                 //so if waves left is almost the same as total waves left, but we got some upgrades, so we get a chance to use them to get rescue DPS advantage
-                if (wavesLeft == levelWaveAmount - 2 && ((byte)session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= (byte)AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC + 2) && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_ALL && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
                 }
