@@ -573,7 +573,7 @@ public class MasterLevelManager : MonoBehaviour
     public void SpawnTortoises(int amount = 3)
     {
         int amnt = Random.Range(1, amount);
-        if (session.difficultyMode == 0) amnt = 1;
+        if (session.difficultyMode == Session.DIFFICULTY_MODE.EASY) amnt = 1;
         switch (amnt)
         {
             case 1:
@@ -853,9 +853,9 @@ public class MasterLevelManager : MonoBehaviour
 
     public void BossDied()
     {
-        List<PickupDescriptor.PICKUP_TYPE> possiblePickups = bonusHandler.CreatePossiblePickupList(6);
+        List<PickupDescriptor.PICKUP_TYPE> possiblePickups = bonusHandler.CreatePossiblePickupList(SPAWNED_BONUS_AMOUNT);
         resetPickupStatus();
-        for (int i=0;i<6;i++)
+        for (int i=0;i<SPAWNED_BONUS_AMOUNT;i++)
         {
             bonusHandler.CreateLevelAwardPrefab(-160+BONUS_DISTANCE_H*(i%3),-75+200*(i/3), ref possiblePickups);
         }
