@@ -43,11 +43,11 @@ public class BaseLevel2Manager: GenericLevelManager {
                 if (wavesLeft == levelWaveAmount - 2 && Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_ALL
                 &&
                   Session.getInstance().isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE)) {
-                    masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback));
+                    masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
 
                     this.wavesLeft--;
                 } else if (wavesLeft == levelWaveAmount / 2) {
-                    masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback));
+                    masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                     eventManager.SchedulePlotConversation(masterLevelManager);
                     this.wavesLeft--;
                 } else {
@@ -206,7 +206,7 @@ public class BaseLevel2Manager: GenericLevelManager {
         this.eventManager.WarnAboutBoss("base_level_2_boss_warn");
         yield return new UnityEngine.WaitForSecondsRealtime(5f);
         spawnedBossReference = Instantiate(this.bossPrefab, new Vector3(-200, -200), Quaternion.identity);
-        spawnedBossReference.GetComponent<FinalBoss>().Init(this.eventManager, new FinalBoss.BossDeathCallback(this.FinalBossDied));
+        spawnedBossReference.GetComponent<FinalBoss>().Init(this.eventManager, this.FinalBossDied);
     }
 
     public void FinalBossDied() {
@@ -219,10 +219,10 @@ public class BaseLevel2Manager: GenericLevelManager {
         }
         this.masterLevelManager.resetPickupStatus();
         if (actualCount > 3) {
-            this.masterLevelManager.bonusHandler.CreateGameEndingPrefab("game_ending_survival", 0f, 85f, new WeaponPickup.OnObjectPickup(PickedSurvival));
-            this.masterLevelManager.bonusHandler.CreateGameEndingPrefab("game_ending_destruction", 0f, -85f, new WeaponPickup.OnObjectPickup(PickedCharge));
+            this.masterLevelManager.bonusHandler.CreateGameEndingPrefab("game_ending_survival", 0f, 85f, PickedSurvival);
+            this.masterLevelManager.bonusHandler.CreateGameEndingPrefab("game_ending_destruction", 0f, -85f, PickedCharge);
         } else {
-            this.masterLevelManager.bonusHandler.CreateGameEndingPrefab("game_ending_destruction", 0f, 0f, new WeaponPickup.OnObjectPickup(PickedCharge));
+            this.masterLevelManager.bonusHandler.CreateGameEndingPrefab("game_ending_destruction", 0f, 0f, PickedCharge);
         }
     }
 
@@ -235,7 +235,7 @@ public class BaseLevel2Manager: GenericLevelManager {
         this.masterLevelManager.eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
             new ConversationManager.ConversationLine("robo_name", "robo_normal", "ending_destruction_1", DialogBox.ActiveBgType.None),
             new ConversationManager.ConversationLine("robo_name", "robo_sad", "ending_destruction_2", DialogBox.ActiveBgType.None)
-        }, false, new ConversationManager.PostConvoCallback(this.RamEnemy), false), false);
+        }, false, this.RamEnemy, false), false);
     }
 
     IEnumerator RamRoutine() {
@@ -411,7 +411,7 @@ public class BaseLevel2Manager: GenericLevelManager {
             new ConversationManager.ConversationLine("robo_name", "robo_normal", "ending_destruction_1", DialogBox.ActiveBgType.None),
             new ConversationManager.ConversationLine("robo_name", "robo_sad", "ending_survival_1", DialogBox.ActiveBgType.None),
             new ConversationManager.ConversationLine("robo_name", "robo_joy", "ending_survival_2", DialogBox.ActiveBgType.None)
-        }, false, new ConversationManager.PostConvoCallback(this.MovePastEnemy), false), false);
+        }, false, this.MovePastEnemy, false), false);
     }
 
     public void SpawnMissiles(int amount) {

@@ -131,7 +131,7 @@ public class LevelEvents : MonoBehaviour
             if (!Session.getInstance().settings.skipDeathAnim)
             {
                 db.Show(portraitToDisplay, headerKey, attackDialogID,
-                (DialogBox.OnDialogClose)(() =>
+                (() =>
                 {
                     HandleDeath(deadObject);
                 }
@@ -265,7 +265,7 @@ public class LevelEvents : MonoBehaviour
         StartCoroutine(DeathSoundPlay());
 
         db.Show("robo_dead", "robo_name", "robo_death_1",
-            (DialogBox.OnDialogClose)(() =>
+            (() =>
             {
                 IxnenexPoolManager.Create(EffectDirector.activeDirector.explosionPrefab, deadObject.transform.position, UIUtil.RandomAngle());
                 MusicHandler.currentHandler.PlayAudio(finalizedDeathSound, 1f, 1f, 2f, true, false);

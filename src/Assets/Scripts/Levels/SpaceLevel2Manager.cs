@@ -100,7 +100,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                     if (wavesLeft == levelWaveAmount - 2 && Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE
                         && Session.getInstance().isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE)) 
                     {
-                        masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback));
+                        masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                     }
                     else if (wavesLeft == levelWaveAmount / 2)
                     {
@@ -110,7 +110,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                         //Fallback for if there's no gentleman in the game.
                         if (! Session.getInstance().isAllyUnlocked(AllyDescriptor.AType.GENTLEMAN_SNAKE))
                         {
-                            masterLevelManager.SpawnTransport(new Damageable.OnDeath((GameObject transport) => {
+                            masterLevelManager.SpawnTransport((GameObject transport) => {
                                 //Move the bonuses
                                 StartCoroutine(masterLevelManager.MoveBonuses(new GameObject[]{
                                     masterLevelManager.bonusHandler.CreateAllyPickup(1, transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
@@ -126,11 +126,11 @@ public class SpaceLevel2Manager : GenericLevelManager
                                     })
 
                                 }));
-                            }));
+                            });
                         }
                         else 
                         {
-                            masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback));
+                            masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                             eventManager.SchedulePlotConversation(masterLevelManager);
                         }
                     }

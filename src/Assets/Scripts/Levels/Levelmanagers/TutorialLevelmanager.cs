@@ -44,7 +44,7 @@ public class TutorialLevelmanager : GenericLevelManager {
                     eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
                         new ConversationManager.ConversationLine("robo_name", "robo_normal", "tutorial_movement_done", DialogBox.ActiveBgType.None),
                         new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_shooting_start", DialogBox.ActiveBgType.None)
-                        }, false, new ConversationManager.PostConvoCallback(() => {
+                        }, false, (() => {
                             currentTutorialStep = TUTORIAL_STEP.SHOOTING;
                         }), false), false);
 
@@ -73,7 +73,7 @@ public class TutorialLevelmanager : GenericLevelManager {
                     new ConversationManager.ConversationLine("ai_name", "simulation_ai", "formation_start_1", DialogBox.ActiveBgType.None),
                     new ConversationManager.ConversationLine("ai_name", "simulation_ai", "formation_start_2", DialogBox.ActiveBgType.None),
                     new ConversationManager.ConversationLine("ai_name", "simulation_ai", "formation_start_3", DialogBox.ActiveBgType.None) },
-                    false, new ConversationManager.PostConvoCallback(() => {
+                    false, (() => {
                         if (!masterLevelManager.changedFormation()) { userText.text = string.Format(TranslationHandler.Translate("tutorial_explanation_formation_change"), GetKeyName(PlayerInputAxes.GetFormationChangeButton(0))); }
                     }), false), false);
 
@@ -100,7 +100,7 @@ public class TutorialLevelmanager : GenericLevelManager {
 
                 eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
                     new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_special", DialogBox.ActiveBgType.None) },
-                    false, new ConversationManager.PostConvoCallback(() => {
+                    false, (() => {
                         if (!masterLevelManager.usedSpecial()) { userText.text = string.Format(TranslationHandler.Translate("tutorial_explanation_ability"), GetKeyName(PlayerInputAxes.GetSpecialButtonName(0))); }
                     }), false), false);
                 currentTutorialStep = TUTORIAL_STEP.SPECIAL_WAIT;
@@ -117,7 +117,7 @@ public class TutorialLevelmanager : GenericLevelManager {
             case TUTORIAL_STEP.PICKUPS:
                 eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
                     new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_pickups", DialogBox.ActiveBgType.None) },
-                    false, new ConversationManager.PostConvoCallback(() => {
+                    false, (() => {
                         if (!masterLevelManager.collectedPickups()) { userText.text = string.Format(TranslationHandler.Translate("tutorial_explanation_pickup"), GetKeyName(PlayerInputAxes.GetPickupButton(0))); }
                     }), false), false);
                 currentTutorialStep = TUTORIAL_STEP.PICKUPS_WAIT;
@@ -205,7 +205,7 @@ public class TutorialLevelmanager : GenericLevelManager {
         eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
             new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_movement_1", DialogBox.ActiveBgType.None),
             new ConversationManager.ConversationLine("ai_name", "simulation_ai", "tutorial_movement_2", DialogBox.ActiveBgType.None) },
-            false, new ConversationManager.PostConvoCallback(() => {
+            false, (() => {
                 if (session.currentScore < 8) { userText.text = string.Format(TranslationHandler.Translate("tutorial_explanation_movement"), GetKeyName(PlayerInputAxes.GetHMovementAxis(0))); }
             }), false), false);
     }

@@ -40,12 +40,12 @@ public class BaseLevel1Manager : GenericLevelManager
                 lastMinorSpawn--;
                 if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
-                    masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback), false);
+                    masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
                     wavesLeft--;
                 }
                 else if (wavesLeft == (levelWaveAmount / 2))
                 {
-                    masterLevelManager.SpawnTransport(new Damageable.OnDeath(masterLevelManager.DefaultTransportDeathCallback), false);
+                    masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
                     eventManager.SchedulePlotConversation(masterLevelManager);
                     wavesLeft--;
                 }
