@@ -195,9 +195,9 @@ public class LevelEvents : MonoBehaviour
     public void SchedulePlotConversation(MasterLevelManager mlm)
     {
         Debug.Log("Scheduled plot conversation");
-        //Look up available retailers
-        List<AllyDescriptor.AType> retailers = new List<AllyDescriptor.AType>();
-        retailers.Add(AllyDescriptor.AType.PLAYER);
+        //Look up available talkers
+        List<AllyDescriptor.AType> talkers = new List<AllyDescriptor.AType>();
+        talkers.Add(AllyDescriptor.AType.PLAYER);
         for (int i = 0; i < Session.getInstance().currentPlayerAmount; i++)
         {
             for (int j = 0; j < mlm.allies[i].Count; j++)
@@ -205,25 +205,25 @@ public class LevelEvents : MonoBehaviour
                 AllyDeathHandler tempHandler = mlm.allies[i][j].GetComponent<AllyDeathHandler>();
                 if (tempHandler != null)
                 {
-                    if (!retailers.Contains(tempHandler.allyType))
+                    if (!talkers.Contains(tempHandler.allyType))
                     {
-                        retailers.Add(tempHandler.allyType);
+                        talkers.Add(tempHandler.allyType);
                     }
                 }
             }
         }
-        if (retailers.Count > 1)
+        if (talkers.Count > 1)
         {
-            UIUtil.ShuffleList(ref retailers);
+            UIUtil.ShuffleList(ref talkers);
             ConversationManager.Converastion randomConversation = null;
             AllyDescriptor.AType talker1 = AllyDescriptor.AType.NONE;
             AllyDescriptor.AType talker2 = AllyDescriptor.AType.NONE;
-            for (int i = 0; i < retailers.Count-1 && randomConversation == null; i++)
+            for (int i = 0; i < talkers.Count-1 && randomConversation == null; i++)
             {
-                for (int j = i + 1; j < retailers.Count; j++)
+                for (int j = i + 1; j < talkers.Count; j++)
                 {
-                    talker1 = retailers[i];
-                    talker2 = retailers[j];
+                    talker1 = talkers[i];
+                    talker2 = talkers[j];
                     randomConversation = ConversationManager.getInstance().getCharProgressionConversation(talker1, talker2, Session.getInstance().allyProgress[(int)talker1][(int)talker2]);
                     if (randomConversation != null)
                     {
@@ -234,8 +234,8 @@ public class LevelEvents : MonoBehaviour
             if (randomConversation == null)
             {
                 //Looks like all character convos are done, just take a random pair
-                talker1 = retailers[UnityEngine.Random.Range(0, retailers.Count / 2)];
-                talker2 = retailers[UnityEngine.Random.Range(retailers.Count / 2, retailers.Count)];
+                talker1 = talkers[UnityEngine.Random.Range(0, talkers.Count / 2)];
+                talker2 = talkers[UnityEngine.Random.Range(talkers.Count / 2, talkers.Count)];
                 randomConversation = ConversationManager.getInstance().getCharacterBanter(talker1, talker2);
             }
             else
