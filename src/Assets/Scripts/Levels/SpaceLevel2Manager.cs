@@ -445,7 +445,7 @@ public class SpaceLevel2Manager : GenericLevelManager
             coverBoxes[i].gameObject.SetActive(false);
     }
 
-    public IEnumerator FireLasers(float RAY_AIMING_TIME, float RAY_FIRING_TIME, bool autoAim)
+    public IEnumerator FireLasers(float aimingTime, float firingTime, bool autoAim)
     {
         int laserAmount = Random.Range(1, aimingLaserRays.Length + 1);
 
@@ -462,7 +462,7 @@ public class SpaceLevel2Manager : GenericLevelManager
 
         if (!autoAim)
         {
-            yield return new WaitForSeconds(RAY_AIMING_TIME);
+            yield return new WaitForSeconds(aimingTime);
         }
         else
         {
@@ -475,7 +475,7 @@ public class SpaceLevel2Manager : GenericLevelManager
             }
 
             float t = 0;
-            while (t < RAY_AIMING_TIME - RAY_IDLE_TIME)
+            while (t < aimingTime - RAY_IDLE_TIME)
             {
                 t += Time.deltaTime;
 
@@ -532,7 +532,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                                                                           aimingLaserRays[i].transform.position.y);
         }
 
-        yield return new WaitForSeconds(RAY_FIRING_TIME);
+        yield return new WaitForSeconds(firingTime);
 
         for (int i = 0; i < laserAmount; ++i)
         {
