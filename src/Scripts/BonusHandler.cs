@@ -86,9 +86,9 @@ public class BonusHandler : MonoBehaviour
         return pickupObject;
     }
 
-    public GameObject CreateAllyPickup(int levelIndex, float x, float y, WeaponPickup.OnObjectPickup allyUnlockCallback)
+    public GameObject CreateAllyPickup(int allyIndex, float x, float y, WeaponPickup.OnObjectPickup allyUnlockCallback)
     {
-        GameObject gO = allyPrefabs[levelIndex];
+        GameObject gO = allyPrefabs[allyIndex];
         GameObject pickupObject = IxnenexPoolManager.Create(gO, new Vector3(x, y, 0), Quaternion.identity);
         PickupTooltipUI pT = Instantiate(pickupUIPrefabWeapon, uiParent);
         pickupObject.GetComponent<WeaponPickup>().Init(allyUnlockCallback, pickupObject, pT, TranslationHandler.Translate("rescue_ally"), false, false);
