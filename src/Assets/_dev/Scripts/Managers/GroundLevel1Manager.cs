@@ -177,8 +177,8 @@ public class GroundLevel1Manager : GenericLevelManager
         switch (UnityEngine.Random.Range(0, 2))
         {
             case 0:
-                int num2 = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-                masterLevelManager.SpawnTargetingEnemy(num2, upper ? 110 : -110 + num2 * 30, true);
+                int rowAmount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+                masterLevelManager.SpawnTargetingEnemy(rowAmount, upper ? 110 : -110 + rowAmount * 30, true);
                 break;
             case 1:
                 masterLevelManager.SpawnMovingDoubleGunPlatform(upper ? 2 : 3, upper ? 2 : 3);
@@ -204,8 +204,8 @@ public class GroundLevel1Manager : GenericLevelManager
                 }
                 break;
             default:
-                int num2 = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
-                masterLevelManager.SpawnTargetingEnemy(num2, upper ? 110 : -110 + num2 * 30, true);
+                int rowAmount = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
+                masterLevelManager.SpawnTargetingEnemy(rowAmount, upper ? 110 : -110 + rowAmount * 30, true);
                 break;
         }
     }

@@ -179,8 +179,8 @@ public class GroundLevel2Manager : GenericLevelManager
         {
 
             case 0:
-                int num2 = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-                masterLevelManager.SpawnTargetingEnemy(num2, upper ? 110 : -110 + num2 * 30, true);
+                int rowAmount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+                masterLevelManager.SpawnTargetingEnemy(rowAmount, upper ? 110 : -110 + rowAmount * 30, true);
                 break;
             case 1:
                 masterLevelManager.SpawnMovingDoubleGunPlatform(upper ? 2 : 3, upper ? 2 : 3);
