@@ -151,10 +151,10 @@ public class SkyLevel2Manager : GenericLevelManager
 
     private void SpawnAds()
     {
-        const int time = 4;
+        const int fightersPerLine = 4;
         int type = UnityEngine.Random.Range(0, 3);
-        masterLevelManager.SpawnFigherLine(30 + type * 15, 150, time);
-        masterLevelManager.SpawnFigherLine(210 + type * 15, 150, time);
+        masterLevelManager.SpawnFigherLine(30 + type * 15, 150, fightersPerLine);
+        masterLevelManager.SpawnFigherLine(210 + type * 15, 150, fightersPerLine);
     }
 
     private void TriggerMinorSpawn()
