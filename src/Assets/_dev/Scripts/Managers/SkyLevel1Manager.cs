@@ -83,7 +83,7 @@ public class SkyLevel1Manager : GenericLevelManager
                             break;
                         case 2:
                         default:
-                            masterLevelManager.SpawnGunPlatforms(); ;
+                            masterLevelManager.SpawnGunPlatforms();
                             break;
                     }
                 }
