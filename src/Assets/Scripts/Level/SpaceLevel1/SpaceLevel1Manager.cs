@@ -511,13 +511,13 @@ public class SpaceLevel1Manager : GenericLevelManager
         {
             t += Time.deltaTime;
 
-            float val = t / 4f;
-            float val2 = ((-val) * (val - 2));
+            float progress = t / 4f;
+            float easedProgress = ((-progress) * (progress - 2));
             spaceStation.position -= new Vector3(BASE_BARRICADE_SPEED_H * t * Time.deltaTime, 0);
 
             for (int i = 0; i < masterLevelManager.playerShips.Length; i++)
             {
-                masterLevelManager.playerShips[i].transform.position = Vector3.Lerp(initialPositions[i], finalPositions[i], val2);
+                masterLevelManager.playerShips[i].transform.position = Vector3.Lerp(initialPositions[i], finalPositions[i], easedProgress);
                 mainSpaceBackground.transform.localScale = Vector3.Lerp(initialBgScale, Vector3.one, t / 4f);
                 mainSpaceBackground.transform.position = Vector3.Lerp(initialBgPos, bgPosAfterIntro, t / 4f);
                 eventManager.gameCamera.orthographicSize = Mathf.SmoothStep(ACTION_CAMERA_SIZE, normalCameraSize, t / 4f);
@@ -529,7 +529,7 @@ public class SpaceLevel1Manager : GenericLevelManager
                     break;
                 for (var i = 0; i < masterLevelManager.allies[k].Count; i++)
                 {
-                    masterLevelManager.allies[k][i].transform.localScale = Vector3.Lerp(initialPScale, finalPScale, val2);
+                    masterLevelManager.allies[k][i].transform.localScale = Vector3.Lerp(initialPScale, finalPScale, easedProgress);
                 }
             }
             EffectDirector.activeDirector.camera.ChangeOriginalPosition(Vector3.Lerp(middleCameraPos, initialCameraPos, Mathf.SmoothStep(0, 1f, t / 4f)));
