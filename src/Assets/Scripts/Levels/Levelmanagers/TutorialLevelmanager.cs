@@ -25,9 +25,7 @@ public class TutorialLevelmanager : GenericLevelManager {
     {
         Init();
 
-        var effectDirector = EffectDirector.activeDirector;
-
-        (effectDirector.amplifyEffect).enabled = true;
+        EffectDirector.activeDirector.amplifyEffect.enabled = true;
     }
 
     public void Update() {
@@ -161,8 +159,7 @@ public class TutorialLevelmanager : GenericLevelManager {
             GameObject pickupA = IxnenexPoolManager.Create(levelEndPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
             PickupTooltipUI tooltipUI = Instantiate(masterLevelManager.bonusHandler.pickupUIPrefabBonus, masterLevelManager.bonusHandler.uiParent);
             BonusPickup bonus = pickupA.GetComponent<BonusPickup>();
-            PickupDescriptor.PICKUP_TYPE pickupType = PickupDescriptor.PICKUP_TYPE.TUTORIAL_END;
-            bonus.activePickup = PickupDescriptor.BONUS_LIST[pickupType];
+            bonus.activePickup = PickupDescriptor.BONUS_LIST[PickupDescriptor.PICKUP_TYPE.TUTORIAL_END];
             pickupA.GetComponent<WeaponPickup>().Init(BonusPicked, pickupA, tooltipUI, TranslationHandler.Translate("tutorial_collect_me"), false, false);
         }
         else {
@@ -172,8 +169,7 @@ public class TutorialLevelmanager : GenericLevelManager {
                     Quaternion.identity);
                 PickupTooltipUI tooltipUI = Instantiate(masterLevelManager.bonusHandler.pickupUIPrefabBonus, masterLevelManager.bonusHandler.uiParent);
                 BonusPickup bonus = pickup.GetComponent<BonusPickup>();
-                PickupDescriptor.PICKUP_TYPE pickupType = PickupDescriptor.PICKUP_TYPE.TUTORIAL_END;
-                bonus.activePickup = PickupDescriptor.BONUS_LIST[pickupType];
+                bonus.activePickup = PickupDescriptor.BONUS_LIST[PickupDescriptor.PICKUP_TYPE.TUTORIAL_END];
                 pickup.GetComponent<WeaponPickup>().Init(BonusPicked, pickup, tooltipUI, TranslationHandler.Translate("tutorial_collect_me"), false, false);
             }
         }
