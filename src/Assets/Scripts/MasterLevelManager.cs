@@ -876,12 +876,12 @@ public class MasterLevelManager : MonoBehaviour
         {
             for (int i=1;i<session.allyUnlockStatus.Length && session.players[0].currentAllies.Count<2;i++)
             {
-                AllyDescriptor.AType AType = (AllyDescriptor.AType)(i);
-                if (session.isAllyUnlocked(AType))
+                AllyDescriptor.AType allyType = (AllyDescriptor.AType)(i);
+                if (session.isAllyUnlocked(allyType))
                 {
-                    if (!session.isAllyInUse(AType))
+                    if (!session.isAllyInUse(allyType))
                     {
-                        session.players[0].currentAllies.Add(AType);
+                        session.players[0].currentAllies.Add(allyType);
                     }
                 }
             }
@@ -892,12 +892,12 @@ public class MasterLevelManager : MonoBehaviour
             {
                 for (int j = 1; j < session.allyUnlockStatus.Length && session.players[i].currentAllies.Count<1; j++)
                 {
-                    AllyDescriptor.AType AType = (AllyDescriptor.AType)(j);
-                    if (session.isAllyUnlocked(AType))
+                    AllyDescriptor.AType allyType = (AllyDescriptor.AType)(j);
+                    if (session.isAllyUnlocked(allyType))
                     {
-                        if (!session.isAllyInUse(AType))
+                        if (!session.isAllyInUse(allyType))
                         {
-                            session.players[i].currentAllies.Add(AType);
+                            session.players[i].currentAllies.Add(allyType);
                         }
                     }
                 }
