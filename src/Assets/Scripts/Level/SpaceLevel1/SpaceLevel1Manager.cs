@@ -136,7 +136,7 @@ public class SpaceLevel1Manager : GenericLevelManager
 
                         masterLevelManager.SpawnTransport(delegate(GameObject transport)
                         {
-                            GameObject[] tempObj = new GameObject[]
+                            GameObject[] pickups = new GameObject[]
                             {
                                masterLevelManager.bonusHandler.CreateAllyPickup(0, transport.transform.position.x, transport.transform.position.y, delegate
                                {
@@ -152,7 +152,7 @@ public class SpaceLevel1Manager : GenericLevelManager
                                    return true;
                                })
                             };
-                            StartCoroutine(masterLevelManager.MoveBonuses(tempObj));
+                            StartCoroutine(masterLevelManager.MoveBonuses(pickups));
                         }, true);
                     }
                     else
