@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using System.Linq;
 using System.Collections;
-using UnityEngine.Profiling;
-using TMPro;
 
 public class BonusHandler : MonoBehaviour
 {
